@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds no members, so attaching it adds no behaviour.
+/// </summary>
+public class DelegateEvents : MonoBehaviour
+{
+   
+}
