@@ -410,6 +410,7 @@ public class Car : MonoBehaviour
     public void UISetCarDefinition( CarDefinition carDef )
     {
         m_carDefinition         = carDef;
+        GameSave.SaveCarSelection(carDef.Index, carDef.GetSelectedColour());
         m_spriteRender.sprite   = carDef.GetSelectedSprite();
         // The UI texture is reloaded only when the resource name differs, and the previous one is
         // unloaded first.

@@ -129,7 +129,7 @@ public class ChallengeControl : ControlBase
 
 	internal void UISetCurrentChallengeMap(int currentMapIndex)
 	{
-		currentMapIndex = currentMapIndex.Clamp(0, m_challengeMapAreas.Count);
+		currentMapIndex = currentMapIndex.Clamp(0, m_challengeMapAreas.Count - 1);
 
 		m_currentMapArea = m_challengeMapAreas[currentMapIndex];
 		m_currentMapArea.AcknowledgeUnlock();

@@ -92,8 +92,9 @@ public class EntityPool
         else
         {
             Allocate(AllocBlock);
+            // The nested Pop hands out and records the new instance itself.
             if (m_pool.Count > 0)
-                go = Pop();
+                return Pop();
             else
                 return null;
         }
@@ -127,9 +128,10 @@ public class EntityPool
         if (Time.time > (TimeOfLastCull + CullDelay))
         {
             TimeOfLastCull = Time.time;
-            for (int i = CullAbove; i <= m_pool.Count; ++i)
+            // Trims the idle stack down to CullAbove; each culled instance's whole GameObject goes.
+            while (m_pool.Count > CullAbove)
             {
-                GameObject.Destroy(m_pool.Pop());
+                GameObject.Destroy(m_pool.Pop().gameObject);
             }
         }
     }

@@ -9,9 +9,9 @@ using System;
 public static class ExtensionsArray 
 {
     /// <summary>
-    /// Not an extension method; call it as ExtensionsArray.Swap. Out-of-range indices throw.
+    /// Call it as array.Swap(index0, index1). Out-of-range indices throw.
     /// </summary>
-    public static void Swap<T>(T[] array, int index0, int index1) where T : UnityEngine.Object
+    public static void Swap<T>(this T[] array, int index0, int index1) where T : UnityEngine.Object
     {
         T a = array[index0];
 

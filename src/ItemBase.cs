@@ -10,7 +10,11 @@ public enum UnlockAcknowledgementPoint
 	NONE,
 	CHALLENGE_SELECT,
 	GARAGE,
-	MODE_SELECT
+	MODE_SELECT,
+	ARENA_SELECT,
+	// Points below Unique are shared by many items; values are saved as ints, so add new ones last.
+	Unique,
+	TOTAL
 }
 
 /// <summary>

@@ -7,8 +7,8 @@ using System.Text;
 public class ProtoGame : Singleton<ProtoGame> {
 	
 	[SerializeField]
-	private PoolManager m_poolManagerPrefab;
-	private PoolManager m_poolManager;
+	private pelrinexPoolManager m_poolManagerPrefab;
+	private pelrinexPoolManager m_poolManager;
 	
 	[SerializeField]
 	private string[] m_scenes;
@@ -25,7 +25,7 @@ public class ProtoGame : Singleton<ProtoGame> {
 	}
 	
 	public void InitPerProto() {
-		m_poolManager = Instantiate(m_poolManagerPrefab) as PoolManager;
+		m_poolManager = Instantiate(m_poolManagerPrefab) as pelrinexPoolManager;
 	}
 	
 	/// <summary>

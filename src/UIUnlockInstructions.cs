@@ -60,7 +60,7 @@ public class UIUnlockInstructions : MonoBehaviour {
 
         // Order matters: an item flagged both ways takes this branch. IsSocialCar items offer
         // neither button, and all others offer buy.
-        if( itemButton.Item.IsTorlavanCar )
+        if( itemButton.Item.IsProtostarCar )
         {
             m_buyCarButton.Hide();
             m_supportUsButton.Show();

@@ -136,14 +136,15 @@ public class UnlockManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Unknown ids return true here but false from IsUnlocked.
+	/// Acknowledged means no longer waiting in the acknowledgement list. Unknown ids return true
+	/// here but false from IsUnlocked.
 	/// </summary>
 	public bool IsAcknowledged(string unlockId)
 	{
 		UnlockConditionBase unlock;
 		if (m_unlockMap.TryGetValue(Utils.StringToHash(unlockId), out unlock))
 		{
-			return !unlock.IsLocked();
+			return !m_acknowlegeUnlocks.Contains(unlock);
 		}
 		
 		Debug.LogError("Unlock " + unlockId + " was not recognised");

@@ -1,0 +1,180 @@
+// The host's print-outs: what the game holds and did, read through the game's own members.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+public static class Report
+{
+	static readonly string[] UNLOCKS = { "stars_chal_0_0", "stars_total_6", "all_three_stars", "drive_turbo", "grind_distance", "grind_daily", "purchase_pink", "tutorialComplete" };
+	static readonly string[] CHALLENGES = { "chal_0_0", "chal_0_1", "chal_1_0" };
+
+	static DriftGame Game { get { return DriftGame.Instance; } }
+
+	static void Line(string format, params object[] args)
+	{
+		Console.WriteLine("  " + string.Format(format, args));
+	}
+
+	public static void Print(string[] w)
+	{
+		switch (w[1])
+		{
+			case "game": PrintGame(); break;
+			case "car": PrintCar(); break;
+			case "run": PrintRun(); break;
+			case "unlocks": PrintUnlocks(); break;
+			case "daily": PrintDaily(); break;
+			case "analytics": PrintAnalytics(); break;
+			case "camera": PrintCamera(); break;
+			case "map": PrintMap(float.Parse(w[2]), float.Parse(w[3])); break;
+			case "entities": PrintEntities(); break;
+			case "gui": Line("level {0}; labels [{1}]; buttons [{2}]", Application.loadedLevelName, string.Join(", ", Engine.GuiLabels), string.Join(", ", Engine.GuiButtons)); break;
+			case "sounds": Line("played [{0}]", string.Join(", ", MasterAudio.PlayedLog)); MasterAudio.PlayedLog.Clear(); break;
+			case "hud": PrintHud(); break;
+			case "devdata": PrintDevData(); break;
+			default: throw new ArgumentException("Unknown report " + w[1]);
+		}
+	}
+
+	static T Ui<T>(string name) where T : Component
+	{
+		return Game.transform.FindChildRecursive(name).GetComponent<T>();
+	}
+
+	static void PrintGame()
+	{
+		Line("games in the scene: {0}, starters left: {1}", Count<DriftGame>(), Count<Main>());
+		if (Game == null)
+			return;
+		ItemManager items = Game.ItemManager;
+		Line("version {0}; {1} cars, {2} maps; {3} challenge areas; {4} endless events", Game.Version, items.NumCarDefinitions,
+			items.NumMapDefinitions, Game.GetChallengeControlData().NumMapAreas, Game.GetEndlessControlData().GetNumEndlessEvents());
+		Line("map {0}, bounds {1}; player car {2}, colour {3}; camera settled {4}", Game.MapControl.CurrentArea.name, Game.Map.Bounds,
+			Game.Player.CarDefinition.name, Game.Player.CarDefinition.GetSelectedColour(), Game.Camera.IsSettled());
+		Line("stars {0} of {1}; services signed in {2} as {3}; daily event {4}", Game.GetStarsEarned(DriftGame.StarsEarnedSpecifier.TOTAL),
+			Game.GetStarsTotal(DriftGame.StarsEarnedSpecifier.TOTAL), Game.GameServices.IsLoggedIn(), Game.GameServices.PlayerDisplayName, Game.DailyChallenge.GetEventStatus());
+		Line("string STR_UNLOCK_DEFAULT = \"{0}\"; store ready {1}, game purchased {2}", Game.StringTable.GetValue("STR_UNLOCK_DEFAULT"),
+			Game.StoreManager.IsReady(), Game.IsGamePurchased());
+	}
+
+	static int Count<T>() where T : UnityEngine.Object
+	{
+		return UnityEngine.Object.FindObjectsOfType<T>().Length;
+	}
+
+	static void PrintCar()
+	{
+		Car car = Game.Player;
+		Rigidbody2D body = car.GetComponent<Rigidbody2D>();
+		Line("drive {0}; going {1}; position {2}; speed {3:0.00}; heading {4:0}; stuck {5}; terrain {6}", car.Driver.DriveState, car.IsCarGoing(),
+			car.Position, body.velocity.magnitude, car.transform.eulerAngles.z, car.IsStuck(), car.Get("m_currentTerrainType"));
+		Line("sprite {0}; skid colour {1}, width {2:0.00}; wheel track points {3}", car.GetComponent<SpriteRenderer>().sprite.name,
+			(Color)car.GetSkidColor(), car.GetSkidWidth(), car.GetComponentsInChildren<CarWheel>()[0].Track.Count);
+		StringBuilder presses = new StringBuilder();
+		for (int i = 0; i < car.Stats.m_presses.Length; ++i)
+			presses.Append(((Car.PlayStats.DriveStat)i) + "=" + car.Stats.m_presses[i] + " ");
+		Line("stats: {0}distance {1:0.000} km", presses, car.Stats.DistanceKM);
+	}
+
+	static void PrintRun()
+	{
+		ControlBase mode = Game.ModeControl;
+		if (mode == null)
+		{
+			Line("no run");
+			return;
+		}
+		string id = mode.GetCurrentEventId();
+		Line("{0} {1}{2}: failed {3}; time left {4}; score {5}; stars {6}, held {7}; new best {8}; saved best {9}", mode.Mode, id,
+			mode.IsDailyEvent ? " (daily)" : "", Game.PlayFailed, mode.ModeTiming.String, mode.GetScore(), mode.GetRatingForLastGame(),
+			mode.GetEarnedStarRating(), mode.IsNewBest, GameSave.GetHighScore(id));
+		if (mode.Mode == GameMode.CHALLENGE)
+		{
+			ChallengeControl challenges = Game.GetChallengeControlData();
+			Line("star times {0} / {1} / {2}; group progression {3}; percent complete {4}", challenges.GetStarTime(StarRating.ONE_STAR),
+				challenges.GetStarTime(StarRating.TWO_STAR), challenges.GetStarTime(StarRating.THREE_STAR),
+				GameSave.GetChallengeGroupProgression(challenges.UIGetSelectedGroup().Id), PlayerPrefs.GetInt("challengePercentComplete"));
+		}
+	}
+
+	static void PrintUnlocks()
+	{
+		UnlockManager unlocks = Game.ItemManager.Unlocks;
+		foreach (string id in UNLOCKS)
+			Line("{0}: unlocked {1}, awaiting acknowledgement {2}; \"{3}\"", id, unlocks.IsUnlocked(id), unlocks.IsAcknowledgeRequired(id), unlocks.GetUnlockInstructions(id));
+		foreach (UnlockAcknowledgementPoint point in new[] { UnlockAcknowledgementPoint.CHALLENGE_SELECT, UnlockAcknowledgementPoint.GARAGE, UnlockAcknowledgementPoint.ARENA_SELECT })
+			Line("screen {0}: new badge {1}", point, unlocks.IsAcknowledgeRequired(point));
+		Line("toast: {0} \"{1}\"", Ui<UIUnlockToast>("toast").IsActive ? "showing" : "idle", Ui<dfLabel>("text").Text);
+		Line("instructions panel: \"{0}\" / \"{1}\"; buy button {2}, support-us button {3}", Ui<dfLabel>("unlockName").Text,
+			Ui<dfLabel>("howToUnlock").Text, Ui<dfControl>("buy").IsVisible, Ui<dfControl>("supportUs").IsVisible);
+	}
+
+	static void PrintDaily()
+	{
+		DailyEvent daily = Game.DailyChallenge;
+		EventBase ev = daily.GetDailyEvent();
+		Line("status {0}; event {1}, next {2}; time left {3} ({4} s); can submit {5}; leaderboard {6}", daily.GetEventStatus(),
+			ev != null ? ev.Id : "none", daily.GetNextEventName(), daily.GetTimeTillNextString(), daily.GetSecondsRemaining(),
+			daily.CanSubmit(), daily.GetLeaderboardId());
+		Line("plays {0}; daily stars {1}; star in last play {2}; notification requests {3}", daily.GetNumPlays(), daily.GetStarsEarned(),
+			daily.GotStarInLastPlay, IOSNotificationController.PermissionRequests);
+		Line("news \"{0}\" {1}, new {2}", daily.News.GetNews(), daily.News.GetUrl(), daily.News.IsNewNews());
+	}
+
+	static void PrintAnalytics()
+	{
+		foreach (GA_Submit.Item item in GA_Queue.Items)
+		{
+			StringBuilder fields = new StringBuilder();
+			foreach (System.Collections.DictionaryEntry entry in item.Parameters)
+				fields.Append(entry.Key + "=" + entry.Value + " ");
+			Line("{0}: {1}", item.Type, fields);
+		}
+		Line("{0} queued; ads requested {1}", GA_Queue.Items.Count, GA_AdSupport.Requests.Count);
+	}
+
+	static void PrintCamera()
+	{
+		CameraController camera = Game.Camera;
+		Line("camera at {0}, car at {1}; settled {2}; nudge {3}; shake {4}", camera.transform.position, Game.Player.Position,
+			camera.IsSettled(), camera.Nudge.Offset, camera.Shake.Offset);
+	}
+
+	static void PrintMap(float x, float y)
+	{
+		Map map = Game.Map;
+		Vector2 pos = new Vector2(x, y);
+		Line("bounds {0}; ({1}, {2}) in bounds with padding 5: {3}; closest exit {4}, then {5}", map.Bounds, x, y,
+			map.IsInBounds(pos, 5), map.GetClosestExitPoint(pos), map.GetClosestExitPoint(pos));
+	}
+
+	static void PrintEntities()
+	{
+		Dictionary<string, int> counts = new Dictionary<string, int>();
+		List<EntityBase>.Enumerator active;
+		Singleton<EntityManager>.Instance.GetActiveEntities(Utils.StringToHash("checkpoint"), out active);
+		while (active.MoveNext())
+		{
+			string template = ((DriftTarget)active.Current).Template.name;
+			counts[template] = counts.ContainsKey(template) ? counts[template] + 1 : 1;
+		}
+		StringBuilder text = new StringBuilder();
+		foreach (KeyValuePair<string, int> pair in counts)
+			text.Append(pair.Key + " x" + pair.Value + " ");
+		Line("active checkpoints: {0}", text.Length > 0 ? text.ToString() : "none");
+	}
+
+	static void PrintHud()
+	{
+		Line("challenge timer \"{0}\"; endless timer \"{1}\", score \"{2}\"", Ui<dfLabel>("challengeTime").Text, Ui<dfLabel>("endlessTime").Text, Ui<dfLabel>("endlessScore").Text);
+		Line("result tally \"{0}\"; star sprite {1}; result buttons shown {2}", Ui<dfLabel>("score").Text, Ui<dfSprite>("star").SpriteName, Ui<dfControl>("buttons").IsVisible);
+	}
+
+	static void PrintDevData()
+	{
+		Line("dev data saved: {0}", GameSave.GetDevData());
+		foreach (IOSSocialManager.Mail mail in IOSSocialManager.SentMails)
+			Line("mail \"{0}\": {1}", mail.Subject, mail.Body);
+	}
+}

@@ -1,0 +1,4 @@
+// MonoDevelop's default namespace for the scripts' project; several scripts import it.
+namespace AssemblyCSharp
+{
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// The result panel: tallies the last run's score up from 0, then shows the star rating change.
+/// </summary>
+public class TallyController : MonoBehaviour
+{
+	[SerializeField] private UITally m_tally;
+	[SerializeField] private UIStarControl m_stars;
+
+	private int m_targetValue;
+
+	public int PrevValue
+	{
+		get { return 0; }
+	}
+
+	public int TargetValue
+	{
+		get { return m_targetValue; }
+	}
+
+	public void ShowResult()
+	{
+		m_targetValue = DriftGame.Instance.ModeControl.GetScore();
+		m_tally.SetInitialValue();
+		m_tally.StartTally();
+	}
+
+	/// <summary>
+	/// Once shown, the previous rating catches up with the earned one.
+	/// </summary>
+	public void TallyComplete()
+	{
+		ControlBase mode = DriftGame.Instance.ModeControl;
+		m_stars.UpdateStars((int)mode.GetPrevStarRating(), (int)mode.GetEarnedStarRating());
+		mode.UpdateStarRating();
+	}
+}
