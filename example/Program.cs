@@ -58,7 +58,7 @@ public static class Program
 		switch (w[0])
 		{
 			case "seed": UnityEngine.Random.seed = Int(w, 1); break;
-			case "fresh": PlayerPrefs.DeleteAll(); break;
+			case "fresh": PlayerPrefs.DeleteAll(); File.Delete(Path.Combine(Application.persistentDataPath, new GA_Archive().FILE_NAME)); break;
 			case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
 			case "server": StartServer(w); break;
 			case "level": Application.LoadLevel(w[1]); break;
@@ -92,6 +92,11 @@ public static class Program
 			case "spawn": Print("spawned", Singleton<EntityManager>.Instance.Spawn(w[1], w[2], Position(w, 3))); break;
 			case "particle": Print("spawned", Singleton<EntityManager>.Instance.SpawnParticle(w[1], Position(w, 2))); break;
 			case "despawn-all": Singleton<EntityManager>.Instance.DespawnAllOfType(w[1]); break;
+			case "restart": Engine.Reset(); Application.LoadLevel(Scene.LEVEL_MAIN); Frames(2); break;
+			case "sleep": System.Threading.Thread.Sleep(Int(w, 1)); break;
+			case "call": Call(w); break;
+			case "text": Ui<dfLabel>(w[1]).Text = string.Join(" ", w, 2, w.Length - 2); Frames(1); break;
+			case "flash": Ui<Camera2D>("Camera").BackgroundFlash(float.Parse(w[1]), Color.white); break;
 			case "print": Report.Print(w); break;
 			default: throw new ArgumentException("Unknown command " + w[0]);
 		}
@@ -100,6 +105,30 @@ public static class Program
 	static T Ui<T>(string name) where T : Component
 	{
 		return Game.transform.FindChildRecursive(name).GetComponent<T>();
+	}
+
+	/// <summary>
+	/// What a GUI event binding does: calls a method of a component on the scene object of that
+	/// name, with the words after it as arguments.
+	/// </summary>
+	static void Call(string[] w)
+	{
+		foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			System.Reflection.MethodInfo method = Array.Find(behaviour.GetType().GetMethods(), m => m.Name == w[2]
+				&& m.GetParameters().Length == w.Length - 3 && Array.TrueForAll(m.GetParameters(), p => p.ParameterType.IsPrimitive || p.ParameterType == typeof(string)));
+			if (behaviour.name == w[1] && method != null)
+			{
+				object[] args = new object[w.Length - 3];
+				for (int i = 0; i < args.Length; ++i)
+					args[i] = Convert.ChangeType(w[i + 3], method.GetParameters()[i].ParameterType, CultureInfo.InvariantCulture);
+				object result = method.Invoke(behaviour, args);
+				if (method.ReturnType != typeof(void))
+					Console.WriteLine("  " + w[2] + " returned " + (result ?? "nothing"));
+				return;
+			}
+		}
+		throw new ArgumentException("No " + w[2] + " on " + w[1]);
 	}
 
 	static Vector3 Position(string[] w, int index)

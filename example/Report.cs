@@ -33,6 +33,11 @@ public static class Report
 			case "sounds": Line("played [{0}]", string.Join(", ", MasterAudio.PlayedLog)); MasterAudio.PlayedLog.Clear(); break;
 			case "hud": PrintHud(); break;
 			case "devdata": PrintDevData(); break;
+			case "items": PrintItems(); break;
+			case "meta": PrintMeta(int.Parse(w[2])); break;
+			case "pools": PrintPools(); break;
+			case "services": PrintServices(); break;
+			case "rules": PrintRules(float.Parse(w[2])); break;
 			default: throw new ArgumentException("Unknown report " + w[1]);
 		}
 	}
@@ -131,7 +136,9 @@ public static class Report
 				fields.Append(entry.Key + "=" + entry.Value + " ");
 			Line("{0}: {1}", item.Type, fields);
 		}
-		Line("{0} queued; ads requested {1}", GA_Queue.Items.Count, GA_AdSupport.Requests.Count);
+		string archive = System.IO.Path.Combine(Application.persistentDataPath, new GA_Archive().FILE_NAME);
+		Line("{0} queued; ads requested {1}; archived batches {2}", GA_Queue.Items.Count, GA_AdSupport.Requests.Count,
+			System.IO.File.Exists(archive) ? System.IO.File.ReadAllLines(archive).Length : 0);
 	}
 
 	static void PrintCamera()
@@ -139,6 +146,11 @@ public static class Report
 		CameraController camera = Game.Camera;
 		Line("camera at {0}, car at {1}; settled {2}; nudge {3}; shake {4}", camera.transform.position, Game.Player.Position,
 			camera.IsSettled(), camera.Nudge.Offset, camera.Shake.Offset);
+		Camera2D view = camera.GetComponent<Camera2D>();
+		MapDirection.Bits outside;
+		bool inside = view.InBounds2D(Vector2.zero, out outside);
+		Line("view west {0:0.0} east {1:0.0} south {2:0.0} north {3:0.0}; origin in view {4} (outside to the {5}); background {6}",
+			view.BoundWest, view.BoundEast, view.BoundSouth, view.BoundNorth, inside, outside, camera.GetComponent<Camera>().backgroundColor);
 	}
 
 	static void PrintMap(float x, float y)
@@ -147,6 +159,7 @@ public static class Report
 		Vector2 pos = new Vector2(x, y);
 		Line("bounds {0}; ({1}, {2}) in bounds with padding 5: {3}; closest exit {4}, then {5}", map.Bounds, x, y,
 			map.IsInBounds(pos, 5), map.GetClosestExitPoint(pos), map.GetClosestExitPoint(pos));
+		Line("map material {0}; HQ {1}", Ui<MeshRenderer>("background").material.name, !Game.IsNotHQMode());
 	}
 
 	static void PrintEntities()
@@ -169,6 +182,9 @@ public static class Report
 	{
 		Line("challenge timer \"{0}\"; endless timer \"{1}\", score \"{2}\"", Ui<dfLabel>("challengeTime").Text, Ui<dfLabel>("endlessTime").Text, Ui<dfLabel>("endlessScore").Text);
 		Line("result tally \"{0}\"; star sprite {1}; result buttons shown {2}", Ui<dfLabel>("score").Text, Ui<dfSprite>("star").SpriteName, Ui<dfControl>("buttons").IsVisible);
+		Line("tutorial arrow shown {0}; menu button opacity {1}, usable {2}; buy-game button shown {3}; support-us price \"{4}\"; title \"{5}\" at scale {6:0.00}",
+			Ui<dfControl>("tutorialArrow").IsVisible, Ui<dfControl>("menuButton").Opacity, Ui<dfControl>("menuButton").IsInteractive,
+			Ui<dfControl>("buyGame").IsVisible, Ui<dfLabel>("cost").Text, Ui<dfLabel>("title").Text, Ui<dfLabel>("title").TextScale);
 	}
 
 	static void PrintDevData()
@@ -176,5 +192,66 @@ public static class Report
 		Line("dev data saved: {0}", GameSave.GetDevData());
 		foreach (IOSSocialManager.Mail mail in IOSSocialManager.SentMails)
 			Line("mail \"{0}\": {1}", mail.Subject, mail.Body);
+	}
+
+	static void PrintItems()
+	{
+		ItemManager items = Game.ItemManager;
+		for (int i = 0; i < items.NumCarDefinitions; ++i)
+		{
+			CarDefinition car = items.GetCarDefinition(i);
+			StringBuilder physics = new StringBuilder();
+			for (TerrainType t = TerrainType.ROAD; t < TerrainType.TOTAL; ++t)
+				physics.Append(t + ":" + car.GetPhysicsPrefab(t).name + " ");
+			Line("{0} \"{1}\": meta {2}, unlocked {3}, colour {4} ui {5}, tilts {6}..{7}, shadow {8}; {9}", car.Id, car.DisplayName,
+				car.LeaderboardMetaIndex, car.IsUnlocked(), car.GetSelectedColour(), car.GetSelectedUISpriteResource(),
+				car.GetTiltSprite(0).name, car.GetTiltSprite(4).name, car.ShadowSprite.name, physics);
+		}
+		for (int i = 0; i < items.NumMapDefinitions; ++i)
+			Line("map {0}: index {1}, default terrain {2}, playlist {3}", items.GetMapDefinition(i).name, items.GetMapDefinition(i).Index,
+				items.GetMapDefinition(i).DefaultTerrain, items.GetMapDefinition(i).MusicPlaylist);
+		int carIndex = 0, colour = 0;
+		GameSave.LoadCarSelection(ref carIndex, ref colour);
+		Line("saved selection: car {0}, colour {1}; player drives {2}, menu image {3}", carIndex, colour, Game.Player.CarDefinition.Id, Game.Player.GetCarMenuImage().name);
+	}
+
+	static void PrintMeta(int score)
+	{
+		int withMeta = Game.Player.AddScoreMeta(score);
+		int scoreOut, carIndex, colour;
+		Car.InterpretScoreMeta(withMeta, out scoreOut, out carIndex, out colour);
+		Line("score {0} with meta {1}: back to score {2}, car meta {3} ({4}), colour {5}", score, withMeta, scoreOut, carIndex,
+			Game.ItemManager.GetCarDefinitionByLeaderboardIndex(carIndex).Id, colour);
+	}
+
+	static void PrintPools()
+	{
+		Transform manager = Singleton<EntityManager>.Instance.transform;
+		for (int i = 0; i < manager.childCount; ++i)
+		{
+			Transform pool = manager.GetChild(i);
+			if (pool.name.StartsWith("Pool"))
+				Line("{0}: {1} idle, {2} active", pool.name.Substring(4), pool.childCount, manager.Find(pool.name.Substring(4)).childCount);
+		}
+	}
+
+	static void PrintServices()
+	{
+		GameServices services = Game.GameServices;
+		Line("provider {0}; signed in {1} as {2} ({3})", GameServices.Provider, services.IsLoggedIn(), services.Username, services.PlayerId);
+		Line("achievements reported [{0}]", string.Join(", ", GooglePlayManager.Achievements));
+	}
+
+	static void PrintRules(float seconds)
+	{
+		TimerString timer = new TimerString();
+		timer.SetTime(seconds);
+		string text = timer.ToString();
+		timer.SetAccuracy(TimerString.Accuracy.HUNDREDTHS);
+		Line("{0} s shows as {1}, with hundredths {2}; as a challenge score {3}", seconds, text, timer, ChallengeControl.TimeToScore(seconds));
+		RangeNormaliser range = new RangeNormaliser();
+		Line("normalised over 0..1: {0}; {1} degrees point along {2}, which heads {3:0.0} degrees", range.Normalise(seconds),
+			seconds, seconds.DegreesToVector(), seconds.DegreesToVector().ToDegrees());
+		Line("web site lock passes: {0}", WebUtils.WebUrlCheck());
 	}
 }

@@ -53,6 +53,11 @@ public class EntityManager : Singleton<EntityManager>
             return m_pool.Init();
         }
 
+        public void Poll()
+        {
+            m_pool.Poll();
+        }
+
         public EntityBase Spawn(Vector3 pos, Quaternion? rot = null)
         {
             EntityBase entity = m_pool.Spawn();
@@ -149,7 +154,11 @@ public class EntityManager : Singleton<EntityManager>
     // Update is called once per frame
     void Update()
     {
-
+        // Each registered pool culls its idle instances.
+        foreach (SimpleEntityClass entity in m_particleLookup.Values)
+            entity.Poll();
+        foreach (EntityClass entity in m_entityClassLookup.Values)
+            entity.Poll();
     }
 
     private void InitializePrefabPools()

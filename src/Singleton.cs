@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One instance of T: the first to wake, or else the one found in the scene. Awake calls Init, and
+/// One instance of T: the first to wake, or else the first found in the scene. Awake calls Init, and
 /// an Init that calls MakePerstent keeps the object across scene loads.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
@@ -36,8 +36,17 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 	{
 	}
 
+	/// <summary>
+	/// Keeps the instance across scene loads. A copy that a later scene brings removes itself, so
+	/// the first stays the only one.
+	/// </summary>
 	protected void MakePerstent()
 	{
+		if (Instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		DontDestroyOnLoad(gameObject);
 	}
 }

@@ -7,11 +7,11 @@ public delegate void PropertyChangedEventHandler<T>(dfControl control, T value);
 
 public class dfControl : MonoBehaviour
 {
-    private bool m_isVisible = true;
-    private float m_opacity = 1f;
-    private bool m_isInteractive = true;
-    private Vector3 m_position;
-    private Vector2 m_size;
+    [SerializeField] private bool m_isVisible = true;
+    [SerializeField] private float m_opacity = 1f;
+    [SerializeField] private bool m_isInteractive = true;
+    [SerializeField] private Vector3 m_position;
+    [SerializeField] private Vector2 m_size;
 
     public event PropertyChangedEventHandler<bool> ControlShown;
     public event PropertyChangedEventHandler<Vector2> SizeChanged;

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class dfLabel : dfControl
 {
-    private string m_text = "";
-    private float m_textScale = 1f;
+    [SerializeField] private string m_text = "";
+    [SerializeField] private float m_textScale = 1f;
     private dfFontBase m_font;
 
     public event PropertyChangedEventHandler<string> TextChanged;
@@ -55,7 +55,7 @@ public class dfLabel : dfControl
 
 public class dfSprite : dfControl
 {
-    private string m_spriteName;
+    [SerializeField] private string m_spriteName;
 
     public string SpriteName
     {

@@ -632,5 +632,7 @@ public static class Engine
         {
             s_levelLoading = false;
         }
+        // Objects destroyed while the level woke up are gone before its first frame.
+        FlushDestroys();
     }
 }
