@@ -19,6 +19,9 @@ public class DriveTests : GameTest
 		Engine.SetTouches(new Vector2(700, 100));
 		Engine.Frame();
 		Assert.Equal(DriveStateType.RIGHT, drive.DriveState);
+		Engine.SetTouches(new Vector2(480, 100));
+		Engine.Frame();
+		Assert.Equal(DriveStateType.COAST, drive.DriveState);
 		Engine.SetTouches(new Vector2(100, 100), new Vector2(700, 100));
 		Engine.Frame();
 		Assert.Equal(DriveStateType.TURBO, drive.DriveState);

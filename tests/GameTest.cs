@@ -21,6 +21,9 @@ public abstract class GameTest : IDisposable
 		Scene.EventServerUrl = "";
 		PlayerPrefs.DeleteAll();
 		UnityEngine.Random.seed = 1;
+		// Analytics keeps its submit time and queue in statics, which outlive a test.
+		typeof(Analytics).GetField("m_lastSubmitTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
+		GA_Queue.Items.Clear();
 	}
 
 	protected static DriftGame Game { get { return DriftGame.Instance; } }

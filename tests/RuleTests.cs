@@ -1,0 +1,368 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the jobs rest on, related cases grouped.
+/// </summary>
+public class RuleTests : GameTest
+{
+	[Fact]
+	public void PlayStatsCountEachNewStateDirectionChangesAndConditions()
+	{
+		StartGame();
+		Car.Drive drive = new Car.Drive();
+		Car.PlayStats stats = new Car.PlayStats();
+		foreach (DriveStateType state in new[] { DriveStateType.LEFT, DriveStateType.LEFT, DriveStateType.RIGHT, DriveStateType.COAST, DriveStateType.LEFT, DriveStateType.TURBO })
+		{
+			Game.Debug.m_driveOverride = state;
+			drive.UpdateDriveState(DriveStateType.COAST);
+			stats.UpdateDriveStats(drive);
+		}
+		Assert.Equal(new[] { 1, 2, 1, 1, 3, 3, 4 }, stats.m_presses);
+
+		DrivingCondition condition = new DrivingCondition();
+		condition.m_conditions = new DrivingCondition.Condition[0];
+		Assert.True(stats.IsConditionTrue(condition));
+		condition.m_conditions = new[] { Condition(Car.PlayStats.DriveStat.LEFT, 2, ComparisonType.GREATER_OR_EQUAL), Condition(Car.PlayStats.DriveStat.TURBO, 1, ComparisonType.EQUAL) };
+		Assert.True(stats.IsConditionTrue(condition));
+		condition.m_conditions[1] = Condition(Car.PlayStats.DriveStat.DIRECTION_CHANGES, 3, ComparisonType.LESS);
+		Assert.False(stats.IsConditionTrue(condition));
+	}
+
+	static DrivingCondition.Condition Condition(Car.PlayStats.DriveStat stat, int count, ComparisonType comparison)
+	{
+		DrivingCondition.Condition condition = new DrivingCondition.Condition();
+		condition.m_inputType = stat;
+		condition.m_count = count;
+		condition.m_comparison = comparison;
+		return condition;
+	}
+
+	[Fact]
+	public void ScoreMetaKeepsTheLastDigitOfCarAndColour()
+	{
+		int score, car, colour;
+		Car.InterpretScoreMeta(123437, out score, out car, out colour);
+		Assert.Equal(new[] { 1234, 3, 7 }, new[] { score, car, colour });
+
+		StartGame().ItemManager.GetCarDefinition(0).Set("m_leaderboardMetaIndex", 13);
+		Car.InterpretScoreMeta(Game.Player.AddScoreMeta(50), out score, out car, out colour);
+		Assert.Equal(new[] { 50, 3, 0 }, new[] { score, car, colour });
+	}
+
+	[Fact]
+	public void ChallengeCheckpointsAreSortedBySequenceWhateverTheirOrder()
+	{
+		StartGame();
+		Transform challenge = Game.transform.FindChildRecursive("chal_0_0");
+		ChallengeCheckPoint first = challenge.GetChild(1).GetComponent<ChallengeCheckPoint>();
+		ChallengeCheckPoint last = challenge.GetChild(4).GetComponent<ChallengeCheckPoint>();
+		Vector3 firstPos = first.transform.localPosition;
+		first.transform.localPosition = last.transform.localPosition;
+		last.transform.localPosition = firstPos;
+		first.m_sequence = 3;
+		last.m_sequence = 1;
+
+		Run("challenge 0 0 0", "play 1500");
+		Assert.False(Game.PlayFailed);
+		Assert.Equal(StarRating.THREE_STAR, Game.ModeControl.GetRatingForLastGame());
+	}
+
+	[Fact]
+	public void ChallengeGroupIsDoneOnlyWhenEveryCheckpointInItIsHit()
+	{
+		StartGame();
+		Run("challenge 0 0 0");
+		ChallengeControl challenges = Game.GetChallengeControlData();
+		List<DriftTarget> spawned = new List<DriftTarget>();
+		List<EntityBase>.Enumerator active;
+		Singleton<EntityManager>.Instance.GetActiveEntities(Utils.StringToHash("checkpoint"), out active);
+		while (active.MoveNext())
+			spawned.Add((DriftTarget)active.Current);
+		Assert.Equal(new[] { 1, 2, 2 }, spawned.ConvertAll(t => t.CheckpointInfo.m_sequence).ToArray());
+
+		challenges.OnCheckpointTriggered(spawned[0]);
+		challenges.OnCheckpointTriggered(spawned[2]);
+		Assert.Equal(3, spawned[2].NextTarget.CheckpointInfo.m_sequence);
+		Assert.Equal(StarRating.NO_STARS, challenges.GetRatingForLastGame());
+		challenges.OnCheckpointTriggered(spawned[1]);
+		challenges.OnCheckpointTriggered(spawned[2].NextTarget);
+		Assert.Equal(StarRating.THREE_STAR, challenges.GetRatingForLastGame());
+	}
+
+	[Fact]
+	public void StarRatingsFollowTheirThresholdsAndStarTimesRound()
+	{
+		StartGame();
+		Challenge challenge = Game.GetChallengeControlData().FindChallengeByName("chal_0_0");
+		Assert.Equal(StarRating.THREE_STAR, challenge.GetStarRating(500));
+		Assert.Equal(StarRating.TWO_STAR, challenge.GetStarRating(499));
+		Assert.Equal(StarRating.NO_STARS, challenge.GetStarRating(99));
+		challenge.Set("m_oneStarTime", 0f);
+		Assert.Equal(StarRating.NO_STARS, challenge.GetStarRating(200));
+
+		challenge.Set("m_twoStarTime", 12.347f).Set("m_threeStarTime", 3.004f);
+		ChallengeControl control = Game.GetChallengeControlData();
+		Assert.Equal("12.35", control.GetStarTime(StarRating.TWO_STAR));
+		Assert.Equal("3.00", control.GetStarTime(StarRating.THREE_STAR));
+		Assert.Equal("", control.GetStarTime(StarRating.ONE_STAR));
+
+		EndlessInfo endless = Game.GetEndlessControlData().FindEndlessByName("arena_per5");
+		Assert.Equal(new[] { StarRating.NO_STARS, StarRating.ONE_STAR, StarRating.TWO_STAR, StarRating.THREE_STAR },
+			new[] { endless.GetStarRating(0), endless.GetStarRating(2), endless.GetStarRating(5), endless.GetStarRating(6) });
+	}
+
+	[Fact]
+	public void ModeTimingCountsDownTicksStopsAtZeroAndTakesAddedTime()
+	{
+		ModeTiming timing = new ModeTiming();
+		timing.Init(2.5f, "timeUp", "tick");
+		timing.Update();
+		Assert.Equal(2.5f, timing.TimeRemaining);
+		MasterAudio.PlayedLog.Clear();
+		timing.StartTimer();
+		for (int i = 0; i < 200; ++i)
+			timing.Update();
+		Assert.Equal(new[] { "tick", "tick", "timeUp" }, MasterAudio.PlayedLog.ToArray());
+		Assert.True(timing.IsTimeUp());
+		Assert.Equal(0f, timing.TimeRemaining);
+		Assert.InRange(timing.TimeElapsed, 2.49f, 2.53f);
+
+		timing.AddTime(1.5f);
+		Assert.False(timing.IsTimeUp());
+		Assert.Equal("0:01.50", timing.String);
+		timing.Finalise();
+		timing.Update();
+		Assert.False(timing.IsActive());
+		Assert.Equal(1.5f, timing.TimeRemaining);
+	}
+
+	[Fact]
+	public void EventServerUpdateIsValidWithinItsIntervalAndRollsOverToTheNextEvent()
+	{
+		EventServerUpdate update = new EventServerUpdate();
+		Assert.False(update.IsValid());
+		update.UpdateFromServer(new JSONObject("[5, \"a\"]"));
+		Assert.False(update.IsValid());
+		update.UpdateFromServer(new JSONObject("[5, \"a\", \"b\", 1000, 3600, 2]"));
+		Assert.True(update.IsValid());
+		Assert.False(update.WantsUpdate());
+		Assert.Equal(2, update.GetProtocolVersion());
+
+		EventServerUpdate saved = new EventServerUpdate();
+		saved.Load();
+		Assert.Equal("a", saved.CurrentEvent);
+		Assert.True(saved.IsValid());
+
+		update.UpdateFromServer(new JSONObject("[5, \"a\", \"b\", -1, 3600, 2]"));
+		update.IncNumPlays();
+		update.UpdateTimers();
+		Assert.Equal("b", update.CurrentEvent);
+		Assert.Equal(6, update.Seq);
+		Assert.True(update.HasRolledOver());
+		Assert.Equal(0, update.NumPlays);
+		Assert.Equal(0, GameSave.LoadDailyEventPlays());
+
+		update.UpdateFromServer(new JSONObject("[5, \"a\", \"b\", 4000, 3600, 2]"));
+		Assert.False(update.IsValid());
+	}
+
+	[Fact]
+	public void UnlocksAreSavedAndAcknowledgedAcrossARestart()
+	{
+		UnlockManager unlocks = StartGame().ItemManager.Unlocks;
+		Assert.True(unlocks.ReportUnlock("purchase_pink"));
+		Assert.False(unlocks.ReportUnlock("purchase_pink"));
+		Assert.False(unlocks.IsAcknowledged("purchase_pink"));
+		Assert.True(unlocks.IsAcknowledgeRequired(UnlockAcknowledgementPoint.GARAGE));
+		unlocks.ReportGrind(UnlockConditionGrindey.GrindType.DISTANCE, 0.1f);
+		unlocks.ReportGrind(UnlockConditionGrindey.GrindType.DISTANCE, 0.05f);
+		unlocks.Save();
+
+		Run("restart");
+		unlocks = Game.ItemManager.Unlocks;
+		Assert.True(unlocks.IsUnlocked("purchase_pink"));
+		Assert.False(unlocks.IsAcknowledged("purchase_pink"));
+		Assert.False(unlocks.IsUnlocked("grind_distance"));
+		unlocks.ReportGrind(UnlockConditionGrindey.GrindType.DISTANCE, 0.1f);
+		Assert.True(unlocks.IsUnlocked("grind_distance"));
+		unlocks.AcknowledgeUnlock("purchase_pink");
+		Assert.True(unlocks.IsAcknowledged("purchase_pink"));
+		Assert.False(unlocks.IsAcknowledgeRequired(UnlockAcknowledgementPoint.GARAGE));
+		Assert.False(unlocks.IsUnlocked("no_such_unlock"));
+		Assert.True(unlocks.IsAcknowledged("no_such_unlock"));
+	}
+
+	[Fact]
+	public void TimerStringShowsItsAccuracy()
+	{
+		TimerString timer = new TimerString();
+		timer.SetTime(3725.5f);
+		Assert.Equal("1:02:05", timer.ToString());
+		TimerString minutes = new TimerString();
+		minutes.SetAccuracy(TimerString.Accuracy.MINUTES);
+		minutes.SetTime(3725.5f);
+		Assert.Equal("1:02", minutes.ToString());
+		timer.SetAccuracy(TimerString.Accuracy.HUNDREDTHS);
+		timer.SetTime(9.25f);
+		Assert.Equal("0:09.25", timer.ToString());
+	}
+
+	[Fact]
+	public void RangeNormaliserMapsItsInputRangeOntoItsOutputRange()
+	{
+		RangeNormaliser range = new RangeNormaliser().Set("m_inputLower", 2f).Set("m_inputUpper", 4f)
+			.Set("m_outputLower", 10f).Set("m_outputUpper", 20f);
+		Assert.Equal(new[] { 0f, 0.5f, 1f }, new[] { range.Normalise(1), range.Normalise(3), range.Normalise(5) });
+		Assert.Equal(15f, range.GetOutput(3));
+	}
+
+	[Fact]
+	public void RegrowthSelectorDoesNotPickAnItemAgainUntilItRegrows()
+	{
+		RegrowthSelector selector = new RegrowthSelector(2, new RegrowthSelectionParams(1f, 1f, 0f));
+		selector.Update();
+		int first = selector.Select();
+		selector.Update();
+		Assert.Equal(1 - first, selector.Select());
+		selector.Update();
+		Assert.Equal(0, selector.Select());
+	}
+
+	[Fact]
+	public void CameraNudgeAndShakeFadeTheirOffsetsOut()
+	{
+		CameraNudgeParams param = new CameraNudgeParams();
+		param.m_magnitude = 2f;
+		param.m_period = 0.2f;
+		param.m_curve = AnimationCurve.Linear(0, 1, 1, 0);
+		CameraNudge nudge = new CameraNudge();
+		nudge.StartNudge(new Vector2(0, 5), param);
+		nudge.UpdateNudge();
+		Assert.Equal(1.8f, nudge.Offset.y, 3);
+		Assert.Equal(0f, nudge.Offset.x, 3);
+		for (int i = 0; i < 10; ++i)
+			nudge.UpdateNudge();
+		Assert.Equal(Vector2.zero, nudge.Offset);
+
+		CameraShake shake = new CameraShake();
+		shake.StartShake(1f, 0.1f, 0.3f);
+		float largest = 0;
+		for (int i = 0; i < 14; ++i)
+		{
+			shake.UpdateShake();
+			largest = Mathf.Max(largest, shake.Offset.magnitude);
+		}
+		Assert.InRange(largest, 0.1f, 1f);
+		for (int i = 0; i < 5; ++i)
+			shake.UpdateShake();
+		Assert.Equal(Vector2.zero, shake.Offset);
+	}
+
+	[Fact]
+	public void SkidLinesBuildUpAlphaOnTheirPixels()
+	{
+		Texture2D texture = new Texture2D(8, 8);
+		texture.SetPixels32(new Color32[64]);
+		Map.TextureDrawContainer drawer = new Map.TextureDrawContainer();
+		drawer.SetTex(texture);
+		drawer.SetCol(new Color(1, 0, 0, 0.5f));
+		LineDrawing.DrawWuLine(drawer, 1, 2, 5, 2, 0, 255, 8);
+		LineDrawing.DrawWuLine(drawer, 3, 2, 3, 2, 0, 255, 8);
+
+		Assert.Equal(1f, texture.GetPixel(1, 2).r);
+		Assert.Equal(0.5f, texture.GetPixel(1, 2).a, 2);
+		Assert.Equal(1f, texture.GetPixel(3, 2).a, 2);
+		Assert.Equal(0f, texture.GetPixel(6, 2).a);
+	}
+
+	[Fact]
+	public void EntityPoolGrowsRecordsEachInstanceOnceAndCullsIdleOnesAboveTheLimit()
+	{
+		StartGame();
+		GameObject prefab = new GameObject("thing");
+		Engine.MakePrefab(prefab);
+		EntityPool pool = new EntityPool();
+		pool.m_entityPrefab = prefab.AddComponent<EntityBase>();
+		pool.PreAlloc = 1;
+		pool.Cull = true;
+		pool.CullAbove = 1;
+		pool.Init();
+
+		List<EntityBase> spawned = new List<EntityBase>();
+		for (int i = 0; i < 4; ++i)
+			spawned.Add(pool.Spawn());
+		int active = 0;
+		for (List<EntityBase>.Enumerator e = pool.ActiveEntities; e.MoveNext(); )
+			active++;
+		Assert.Equal(4, active);
+		foreach (EntityBase entity in spawned)
+			entity.Despawn();
+		pool.Poll();
+		Engine.Frame();
+		Assert.Single(spawned.FindAll(entity => entity != null));
+	}
+
+	[Fact]
+	public void GameSaveKeepsOnlyBetterScoresAndItsLists()
+	{
+		bool newBest = false;
+		Assert.False(GameSave.UpdateHighScore(0, 0, "e", ref newBest));
+		Assert.True(GameSave.UpdateHighScore(50, 5000, "e", ref newBest));
+		Assert.True(newBest);
+		Assert.False(GameSave.UpdateHighScore(40, 4000, "e", ref newBest));
+		Assert.False(newBest);
+		Assert.Equal(50, GameSave.GetHighScore("e"));
+
+		Assert.Null(GameSave.LoadDailyEventUpdate());
+		Assert.Null(GameSave.GetAcknowledgeList());
+		UnlockConditionBase unlock = new UnlockConditionBase().Set("m_id", "u1");
+		GameSave.SaveAcknowledgeLists(new List<UnlockConditionBase> { unlock }, new List<UnlockAcknowledgementPoint> { UnlockAcknowledgementPoint.ARENA_SELECT });
+		Assert.Equal("u1", GameSave.GetAcknowledgeList()[0].str);
+		Assert.Equal((float)UnlockAcknowledgementPoint.ARENA_SELECT, GameSave.GetAcknowledgePointList()[0].n);
+
+		int car = 9, colour = 9;
+		GameSave.LoadCarSelection(ref car, ref colour);
+		Assert.Equal(new[] { 9, 9 }, new[] { car, colour });
+		Assert.False(GameSave.IsTutorialEventRegistered("intro"));
+		GameSave.RegisterTutorialEvent("intro");
+		Assert.True(GameSave.IsTutorialEventRegistered("intro"));
+	}
+
+	[Fact]
+	public void ExtensionsClampCompareSignAndTurnAngles()
+	{
+		Assert.Equal(new[] { 0, 3, 3 }, new[] { (-1).Clamp(0, 3), 3.Clamp(0, 3), 9.Clamp(0, 3) });
+		Assert.True(5.Comparison(3, ComparisonType.GREATER) && 3.Comparison(3, ComparisonType.LESS_OR_EQUAL) && !3.Comparison(3, ComparisonType.NOT_EQUAL));
+		Assert.Equal(new[] { 1f, -1f, 1f }, new[] { 0f.Sign(), (-2f).Sign(), 2f.Sign() });
+		Assert.Equal(135f, (855f).DegreesToVector().ToDegrees(), 3);
+		Assert.Equal(-20f, ExtensionsVector.ToDegrees(new Vector2(1, -0.36397f)), 2);
+		Assert.Equal(3f, ExtensionsFloat.LerpHalfCos(2f, 4f, 0.5f), 4);
+		Assert.Null(new GameObject("a").transform.FindChildRecursive("b"));
+	}
+
+	[Fact]
+	public void DrivingOnMudAndIntoTheHardWallChangeTerrainStickTheCarAndNudgeTheCamera()
+	{
+		StartGame().StartTestDrive();
+		Game.Player.SetupForStart(new Vector3(0, 10, 0), 0);
+		Game.Player.StartGoing();
+		for (int i = 0; i < 300 && !TerrainType.MUD.Equals(Game.Player.Get("m_currentTerrainType")); ++i)
+			Engine.Frame();
+		Assert.Equal(TerrainType.MUD, Game.Player.Get("m_currentTerrainType"));
+		Assert.Contains("mudEnter", MasterAudio.PlayedLog);
+		Engine.Frames(30);
+		Color mud = Game.Player.GetSkidColor();
+		Assert.True(mud.r > mud.b + 0.1f);
+
+		bool nudged = false;
+		for (int i = 0; i < 150 && !Game.Player.IsStuck(); ++i)
+		{
+			Engine.Frame();
+			nudged |= Game.Camera.Nudge.Offset != Vector2.zero;
+		}
+		Assert.True(Game.Player.IsStuck());
+		Assert.True(nudged);
+	}
+}
