@@ -13,20 +13,20 @@ public class RuleTests : GameTest
 		StartGame();
 		Car.Drive drive = new Car.Drive();
 		Car.PlayStats stats = new Car.PlayStats();
-		foreach (DriveStateType state in new[] { DriveStateType.LEFT, DriveStateType.LEFT, DriveStateType.RIGHT, DriveStateType.COAST, DriveStateType.LEFT, DriveStateType.TURBO })
+		foreach (DriveStateType state in new[] { DriveStateType.LEFT, DriveStateType.LEFT, DriveStateType.COAST, DriveStateType.LEFT, DriveStateType.RIGHT, DriveStateType.TURBO })
 		{
 			Game.Debug.m_driveOverride = state;
 			drive.UpdateDriveState(DriveStateType.COAST);
 			stats.UpdateDriveStats(drive);
 		}
-		Assert.Equal(new[] { 1, 2, 1, 1, 3, 3, 4 }, stats.m_presses);
+		Assert.Equal(new[] { 1, 2, 1, 1, 2, 3, 4 }, stats.m_presses);
 
 		DrivingCondition condition = new DrivingCondition();
 		condition.m_conditions = new DrivingCondition.Condition[0];
 		Assert.True(stats.IsConditionTrue(condition));
 		condition.m_conditions = new[] { Condition(Car.PlayStats.DriveStat.LEFT, 2, ComparisonType.GREATER_OR_EQUAL), Condition(Car.PlayStats.DriveStat.TURBO, 1, ComparisonType.EQUAL) };
 		Assert.True(stats.IsConditionTrue(condition));
-		condition.m_conditions[1] = Condition(Car.PlayStats.DriveStat.DIRECTION_CHANGES, 3, ComparisonType.LESS);
+		condition.m_conditions[1] = Condition(Car.PlayStats.DriveStat.DIRECTION_CHANGES, 2, ComparisonType.GREATER);
 		Assert.False(stats.IsConditionTrue(condition));
 	}
 
@@ -69,12 +69,24 @@ public class RuleTests : GameTest
 		Assert.Equal(StarRating.THREE_STAR, Game.ModeControl.GetRatingForLastGame());
 	}
 
+	static bool IsActive(DriftTarget target)
+	{
+		return target.gameObject.activeInHierarchy;
+	}
+
+	static void DriveThrough(DriftTarget target)
+	{
+		Game.Player.SetupForStart(target.GetPosition(), 0);
+		Engine.Frames(2);
+	}
+
 	[Fact]
-	public void ChallengeGroupIsDoneOnlyWhenEveryCheckpointInItIsHit()
+	public void ChallengeGroupIsTargettedAndDoneOnlyWhenEveryCheckpointInItIsHit()
 	{
 		StartGame();
 		Run("challenge 0 0 0");
-		ChallengeControl challenges = Game.GetChallengeControlData();
+		while (!Game.InPlay)
+			Engine.Frame();
 		List<DriftTarget> spawned = new List<DriftTarget>();
 		List<EntityBase>.Enumerator active;
 		Singleton<EntityManager>.Instance.GetActiveEntities(Utils.StringToHash("checkpoint"), out active);
@@ -82,13 +94,19 @@ public class RuleTests : GameTest
 			spawned.Add((DriftTarget)active.Current);
 		Assert.Equal(new[] { 1, 2, 2 }, spawned.ConvertAll(t => t.CheckpointInfo.m_sequence).ToArray());
 
-		challenges.OnCheckpointTriggered(spawned[0]);
-		challenges.OnCheckpointTriggered(spawned[2]);
-		Assert.Equal(3, spawned[2].NextTarget.CheckpointInfo.m_sequence);
-		Assert.Equal(StarRating.NO_STARS, challenges.GetRatingForLastGame());
-		challenges.OnCheckpointTriggered(spawned[1]);
-		challenges.OnCheckpointTriggered(spawned[2].NextTarget);
-		Assert.Equal(StarRating.THREE_STAR, challenges.GetRatingForLastGame());
+		DriveThrough(spawned[1]);
+		Assert.True(IsActive(spawned[1]));
+		DriveThrough(spawned[0]);
+		DriveThrough(spawned[2]);
+		DriftTarget last = spawned[2].NextTarget;
+		Assert.Equal(3, last.CheckpointInfo.m_sequence);
+		DriveThrough(last);
+		Assert.True(IsActive(last));
+		DriveThrough(spawned[1]);
+		DriveThrough(last);
+		Assert.False(IsActive(last));
+		Assert.False(Game.InPlay);
+		Assert.False(Game.PlayFailed);
 	}
 
 	[Fact]
