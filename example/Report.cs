@@ -7,7 +7,6 @@ using UnityEngine;
 public static class Report
 {
 	static readonly string[] UNLOCKS = { "stars_chal_0_0", "stars_total_6", "all_three_stars", "drive_turbo", "grind_distance", "grind_daily", "purchase_pink", "tutorialComplete" };
-	static readonly string[] CHALLENGES = { "chal_0_0", "chal_0_1", "chal_1_0" };
 
 	static DriftGame Game { get { return DriftGame.Instance; } }
 
