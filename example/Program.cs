@@ -102,7 +102,10 @@ public static class Program
 		}
 	}
 
-	static T Ui<T>(string name) where T : Component
+	/// <summary>
+	/// A component on the game's child object of that name, such as a UI control.
+	/// </summary>
+	public static T Ui<T>(string name) where T : Component
 	{
 		return Game.transform.FindChildRecursive(name).GetComponent<T>();
 	}

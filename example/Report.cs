@@ -41,11 +41,6 @@ public static class Report
 		}
 	}
 
-	static T Ui<T>(string name) where T : Component
-	{
-		return Game.transform.FindChildRecursive(name).GetComponent<T>();
-	}
-
 	static void PrintGame()
 	{
 		Line("games in the scene: {0}, starters left: {1}", Count<DriftGame>(), Count<Main>());
@@ -109,9 +104,9 @@ public static class Report
 			Line("{0}: unlocked {1}, awaiting acknowledgement {2}; \"{3}\"", id, unlocks.IsUnlocked(id), unlocks.IsAcknowledgeRequired(id), unlocks.GetUnlockInstructions(id));
 		foreach (UnlockAcknowledgementPoint point in new[] { UnlockAcknowledgementPoint.CHALLENGE_SELECT, UnlockAcknowledgementPoint.GARAGE, UnlockAcknowledgementPoint.ARENA_SELECT })
 			Line("screen {0}: new badge {1}", point, unlocks.IsAcknowledgeRequired(point));
-		Line("toast: {0} \"{1}\"", Ui<UIUnlockToast>("toast").IsActive ? "showing" : "idle", Ui<dfLabel>("text").Text);
-		Line("instructions panel: \"{0}\" / \"{1}\"; buy button {2}, support-us button {3}", Ui<dfLabel>("unlockName").Text,
-			Ui<dfLabel>("howToUnlock").Text, Ui<dfControl>("buy").IsVisible, Ui<dfControl>("supportUs").IsVisible);
+		Line("toast: {0} \"{1}\"", Program.Ui<UIUnlockToast>("toast").IsActive ? "showing" : "idle", Program.Ui<dfLabel>("text").Text);
+		Line("instructions panel: \"{0}\" / \"{1}\"; buy button {2}, support-us button {3}", Program.Ui<dfLabel>("unlockName").Text,
+			Program.Ui<dfLabel>("howToUnlock").Text, Program.Ui<dfControl>("buy").IsVisible, Program.Ui<dfControl>("supportUs").IsVisible);
 	}
 
 	static void PrintDaily()
@@ -158,7 +153,7 @@ public static class Report
 		Vector2 pos = new Vector2(x, y);
 		Line("bounds {0}; ({1}, {2}) in bounds with padding 5: {3}; closest exit {4}, then {5}", map.Bounds, x, y,
 			map.IsInBounds(pos, 5), map.GetClosestExitPoint(pos), map.GetClosestExitPoint(pos));
-		Line("map material {0}; HQ {1}", Ui<MeshRenderer>("background").material.name, !Game.IsNotHQMode());
+		Line("map material {0}; HQ {1}", Program.Ui<MeshRenderer>("background").material.name, !Game.IsNotHQMode());
 	}
 
 	static void PrintEntities()
@@ -179,11 +174,11 @@ public static class Report
 
 	static void PrintHud()
 	{
-		Line("challenge timer \"{0}\"; endless timer \"{1}\", score \"{2}\"", Ui<dfLabel>("challengeTime").Text, Ui<dfLabel>("endlessTime").Text, Ui<dfLabel>("endlessScore").Text);
-		Line("result tally \"{0}\"; star sprite {1}; result buttons shown {2}", Ui<dfLabel>("score").Text, Ui<dfSprite>("star").SpriteName, Ui<dfControl>("buttons").IsVisible);
+		Line("challenge timer \"{0}\"; endless timer \"{1}\", score \"{2}\"", Program.Ui<dfLabel>("challengeTime").Text, Program.Ui<dfLabel>("endlessTime").Text, Program.Ui<dfLabel>("endlessScore").Text);
+		Line("result tally \"{0}\"; star sprite {1}; result buttons shown {2}", Program.Ui<dfLabel>("score").Text, Program.Ui<dfSprite>("star").SpriteName, Program.Ui<dfControl>("buttons").IsVisible);
 		Line("tutorial arrow shown {0}; menu button opacity {1}, usable {2}; buy-game button shown {3}; support-us price \"{4}\"; title \"{5}\" at scale {6:0.00}",
-			Ui<dfControl>("tutorialArrow").IsVisible, Ui<dfControl>("menuButton").Opacity, Ui<dfControl>("menuButton").IsInteractive,
-			Ui<dfControl>("buyGame").IsVisible, Ui<dfLabel>("cost").Text, Ui<dfLabel>("title").Text, Ui<dfLabel>("title").TextScale);
+			Program.Ui<dfControl>("tutorialArrow").IsVisible, Program.Ui<dfControl>("menuButton").Opacity, Program.Ui<dfControl>("menuButton").IsInteractive,
+			Program.Ui<dfControl>("buyGame").IsVisible, Program.Ui<dfLabel>("cost").Text, Program.Ui<dfLabel>("title").Text, Program.Ui<dfLabel>("title").TextScale);
 	}
 
 	static void PrintDevData()

@@ -197,14 +197,14 @@ public class JobTests : GameTest
 	{
 		StartGame();
 		Run("endless 0", "auto 300");
-		Assert.NotEqual("", Game.transform.FindChildRecursive("endlessTime").GetComponent<dfLabel>().Text);
+		Assert.NotEqual("", Program.Ui<dfLabel>("endlessTime").Text);
 		Run("play 6000", "frames 200");
 
 		int score = Game.GetEndlessControlData().GetScore();
-		Assert.Equal(score.ToString(), Game.transform.FindChildRecursive("endlessScore").GetComponent<dfLabel>().Text);
-		Assert.Equal(score.ToString(), Game.transform.FindChildRecursive("score").GetComponent<dfLabel>().Text);
+		Assert.Equal(score.ToString(), Program.Ui<dfLabel>("endlessScore").Text);
+		Assert.Equal(score.ToString(), Program.Ui<dfLabel>("score").Text);
 		string stars = GameDefines.SPRITE_STARS[(int)Game.GetEndlessControlData().GetEarnedStarRating()];
-		Assert.Equal(stars, Game.transform.FindChildRecursive("star").GetComponent<dfSprite>().SpriteName);
+		Assert.Equal(stars, Program.Ui<dfSprite>("star").SpriteName);
 	}
 
 	[Fact]

@@ -79,21 +79,17 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
             return;
         }
 
-        List<KeyValuePair<string, long>> entries = new List<KeyValuePair<string, long>>();
         Dictionary<string, long> board;
-        if (m_bestScores.TryGetValue(id, out board))
-        {
-            entries.AddRange(board);
-        }
-        entries.Sort(CompareEntries);
+        m_bestScores.TryGetValue(id, out board);
+        List<KeyValuePair<string, long>> entries = GPLeaderBoard.Rank(board);
 
-        List<GPScore> ranked = new List<GPScore>();
+        Dictionary<int, GPScore> ranked = new Dictionary<int, GPScore>();
         int playerRank = 0;
         for (int i = 0; i < entries.Count; i++)
         {
             if (i < maxResults)
             {
-                ranked.Add(new GPScore(entries[i].Key, i + 1, entries[i].Value));
+                ranked[i + 1] = new GPScore(entries[i].Key, i + 1, entries[i].Value);
             }
             if (entries[i].Key == m_player.playerId)
             {
@@ -178,16 +174,6 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager>
     private bool IsConnected()
     {
         return m_player != null && GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED;
-    }
-
-    private static int CompareEntries(KeyValuePair<string, long> a, KeyValuePair<string, long> b)
-    {
-        int byScore = b.Value.CompareTo(a.Value);
-        if (byScore != 0)
-        {
-            return byScore;
-        }
-        return string.CompareOrdinal(a.Key, b.Key);
     }
 
     private static void Raise<TResult>(Action<TResult> handler, TResult result)

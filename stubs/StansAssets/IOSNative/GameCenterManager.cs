@@ -99,22 +99,18 @@ public static class GameCenterManager
         bool success = IsPlayerAuthed && id != null;
         if (success)
         {
-            List<KeyValuePair<string, long>> entries = new List<KeyValuePair<string, long>>();
             Dictionary<string, long> board;
-            if (m_bestScores.TryGetValue(id, out board))
-            {
-                entries.AddRange(board);
-            }
-            entries.Sort(CompareEntries);
+            m_bestScores.TryGetValue(id, out board);
+            List<KeyValuePair<string, long>> entries = GCLeaderBoard.Rank(board);
 
-            List<GCScore> ranked = new List<GCScore>();
+            Dictionary<int, GCScore> ranked = new Dictionary<int, GCScore>();
             int playerRank = 0;
             for (int i = 0; i < entries.Count; i++)
             {
                 int rank = i + 1;
                 if (rank >= from && rank <= to)
                 {
-                    ranked.Add(new GCScore(entries[i].Key, rank, entries[i].Value));
+                    ranked[rank] = new GCScore(entries[i].Key, rank, entries[i].Value);
                 }
                 if (entries[i].Key == m_player.playerId)
                 {
@@ -171,15 +167,5 @@ public static class GameCenterManager
     public static void showLeaderBoards()
     {
         ShownBoards.Add(null);
-    }
-
-    private static int CompareEntries(KeyValuePair<string, long> a, KeyValuePair<string, long> b)
-    {
-        int byScore = b.Value.CompareTo(a.Value);
-        if (byScore != 0)
-        {
-            return byScore;
-        }
-        return string.CompareOrdinal(a.Key, b.Key);
     }
 }
