@@ -68,8 +68,8 @@ public static class Report
 		Rigidbody2D body = car.GetComponent<Rigidbody2D>();
 		Line("drive {0}; going {1}; position {2}; speed {3:0.00}; heading {4:0}; stuck {5}; terrain {6}", car.Driver.DriveState, car.IsCarGoing(),
 			car.Position, body.velocity.magnitude, car.transform.eulerAngles.z, car.IsStuck(), car.Get("m_currentTerrainType"));
-		Line("sprite {0}; skid colour {1}, width {2:0.00}; wheel track points {3}", car.GetComponent<SpriteRenderer>().sprite.name,
-			(Color)car.GetSkidColor(), car.GetSkidWidth(), car.GetComponentsInChildren<CarWheel>()[0].Track.Count);
+		Line("sprite {0}; skid colour {1}, width {2:0.00}", car.GetComponent<SpriteRenderer>().sprite.name,
+			(Color)car.GetSkidColor(), car.GetSkidWidth());
 		StringBuilder presses = new StringBuilder();
 		for (int i = 0; i < car.Stats.m_presses.Length; ++i)
 			presses.Append(((Car.PlayStats.DriveStat)i) + "=" + car.Stats.m_presses[i] + " ");

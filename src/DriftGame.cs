@@ -228,11 +228,6 @@ public class DriftGame : Singleton<DriftGame>
 		SetupCamera();
 	}
 
-	public void SetPaused(bool paused)
-	{
-		m_paused = paused;
-	}
-
 	public void SetHQMode(bool hq)
 	{
 		m_hqMode = hq;

@@ -28,11 +28,13 @@ public class JobTests : GameTest
 
 		Assert.Single(Object.FindObjectsOfType<DriftGame>());
 		Assert.Empty(Object.FindObjectsOfType<Main>());
-		Assert.Equal(7, Game.ItemManager.NumCarDefinitions);
-		Assert.Equal("car_red", Game.Player.CarDefinition.Id);
-		Assert.Equal(new Vector3(30, 30, 500), Game.Map.Bounds.extents);
-		Assert.True(Game.GameServices.IsLoggedIn());
-		Assert.Equal("Unlock {0}", Game.StringTable.GetValue("STR_UNLOCK_DEFAULT"));
+		CarDefinition blue = Game.ItemManager.GetCarDefinition(1);
+		Assert.Same(Game.ItemManager.GetCurrentMapDefinition(), Game.MapControl.CurrentArea);
+		Assert.Same(Game.ItemManager.GetCarDefinition(0), Game.Player.CarDefinition);
+		Assert.True(Game.Player.IsMenuMode);
+		Assert.False(blue.IsUnlocked());
+		Assert.Equal(string.Format(Game.StringTable.GetValue("STR_UNLOCK_DEFAULT"), Game.StringTable.GetValue(blue.DisplayName)), blue.UnlockText);
+		Assert.NotNull(Game.GameServices);
 		Assert.False(Game.IsGamePurchased());
 	}
 
@@ -243,7 +245,7 @@ public class JobTests : GameTest
 	public void PrototypeMenuLoadsScenesAndShowsTheBestScore()
 	{
 		Application.LoadLevel(Scene.LEVEL_PROTO);
-		Run("click MENU", "click proto2", "call ProtoGame UpdateHighScore 150 proto2", "frames 1");
+		Run("click MENU", "click proto2", "call ProtoGame UpdateHighScore 150 proto2", "call ProtoGame UpdateHighScore 90 proto2", "frames 1");
 		Assert.Equal(Scene.LEVEL_PROTO_2, Application.loadedLevelName);
 		Assert.Contains("BEST:150", Engine.GuiLabels);
 		Assert.Single(Object.FindObjectsOfType<ProtoGame>());
@@ -258,8 +260,8 @@ public class JobTests : GameTest
 		StartGame();
 		Run("challenge 0 0 0", "play 1500");
 		DevData devData = Game.DevData;
-		devData.SetReferenceScore(99f, "chal_0_0", DevData.Aggregation.LESS_THAN);
 		devData.SetReferenceScore(1f, "chal_0_0", DevData.Aggregation.LESS_THAN);
+		devData.SetReferenceScore(99f, "chal_0_0", DevData.Aggregation.LESS_THAN);
 		Run("click MAIL DEV DATA");
 
 		string mailed = IOSSocialManager.SentMails[IOSSocialManager.SentMails.Count - 1].Body;

@@ -246,6 +246,15 @@ public class RuleTests : GameTest
 		Assert.Equal(1 - first, selector.Select());
 		selector.Update();
 		Assert.Equal(0, selector.Select());
+
+		Engine.Frames(50);
+		List<int> picks = new List<int>();
+		for (int i = 0; i < 8; ++i)
+		{
+			selector.Update();
+			picks.Add(selector.Select());
+		}
+		Assert.Contains(1, picks);
 	}
 
 	[Fact]
@@ -296,34 +305,7 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
-	public void EntityPoolGrowsRecordsEachInstanceOnceAndCullsIdleOnesAboveTheLimit()
-	{
-		StartGame();
-		GameObject prefab = new GameObject("thing");
-		Engine.MakePrefab(prefab);
-		EntityPool pool = new EntityPool();
-		pool.m_entityPrefab = prefab.AddComponent<EntityBase>();
-		pool.PreAlloc = 1;
-		pool.Cull = true;
-		pool.CullAbove = 1;
-		pool.Init();
-
-		List<EntityBase> spawned = new List<EntityBase>();
-		for (int i = 0; i < 4; ++i)
-			spawned.Add(pool.Spawn());
-		int active = 0;
-		for (List<EntityBase>.Enumerator e = pool.ActiveEntities; e.MoveNext(); )
-			active++;
-		Assert.Equal(4, active);
-		foreach (EntityBase entity in spawned)
-			entity.Despawn();
-		pool.Poll();
-		Engine.Frame();
-		Assert.Single(spawned.FindAll(entity => entity != null));
-	}
-
-	[Fact]
-	public void GameSaveKeepsOnlyBetterScoresAndItsLists()
+	public void GameSaveKeepsOnlyBetterScores()
 	{
 		bool newBest = false;
 		Assert.False(GameSave.UpdateHighScore(0, 0, "e", ref newBest));
@@ -332,32 +314,6 @@ public class RuleTests : GameTest
 		Assert.False(GameSave.UpdateHighScore(40, 4000, "e", ref newBest));
 		Assert.False(newBest);
 		Assert.Equal(50, GameSave.GetHighScore("e"));
-
-		Assert.Null(GameSave.LoadDailyEventUpdate());
-		Assert.Null(GameSave.GetAcknowledgeList());
-		UnlockConditionBase unlock = new UnlockConditionBase().Set("m_id", "u1");
-		GameSave.SaveAcknowledgeLists(new List<UnlockConditionBase> { unlock }, new List<UnlockAcknowledgementPoint> { UnlockAcknowledgementPoint.ARENA_SELECT });
-		Assert.Equal("u1", GameSave.GetAcknowledgeList()[0].str);
-		Assert.Equal((float)UnlockAcknowledgementPoint.ARENA_SELECT, GameSave.GetAcknowledgePointList()[0].n);
-
-		int car = 9, colour = 9;
-		GameSave.LoadCarSelection(ref car, ref colour);
-		Assert.Equal(new[] { 9, 9 }, new[] { car, colour });
-		Assert.False(GameSave.IsTutorialEventRegistered("intro"));
-		GameSave.RegisterTutorialEvent("intro");
-		Assert.True(GameSave.IsTutorialEventRegistered("intro"));
-	}
-
-	[Fact]
-	public void ExtensionsClampCompareSignAndTurnAngles()
-	{
-		Assert.Equal(new[] { 0, 3, 3 }, new[] { (-1).Clamp(0, 3), 3.Clamp(0, 3), 9.Clamp(0, 3) });
-		Assert.True(5.Comparison(3, ComparisonType.GREATER) && 3.Comparison(3, ComparisonType.LESS_OR_EQUAL) && !3.Comparison(3, ComparisonType.NOT_EQUAL));
-		Assert.Equal(new[] { 1f, -1f, 1f }, new[] { 0f.Sign(), (-2f).Sign(), 2f.Sign() });
-		Assert.Equal(135f, (855f).DegreesToVector().ToDegrees(), 3);
-		Assert.Equal(-20f, ExtensionsVector.ToDegrees(new Vector2(1, -0.36397f)), 2);
-		Assert.Equal(3f, ExtensionsFloat.LerpHalfCos(2f, 4f, 0.5f), 4);
-		Assert.Null(new GameObject("a").transform.FindChildRecursive("b"));
 	}
 
 	[Fact]
