@@ -1,6 +1,7 @@
-// Stand-in for Unity's 2D physics: Rigidbody2D integration (no gravity, no collision response),
-// overlap tests between circle and box colliders, trigger/collision messages and
-// Physics2D.OverlapCircleNonAlloc. BoxCollider2D is an oriented box that turns with its transform.
+// Stand-in for Unity's 2D physics: Rigidbody2D integration (no gravity), overlap tests between
+// circle and box colliders, trigger/collision messages and Physics2D.OverlapCircleNonAlloc.
+// BoxCollider2D is an oriented box that turns with its transform. The only collision response: a
+// body touching a solid collider without a body is moved out and loses its velocity into it.
 using System;
 using System.Collections.Generic;
 
@@ -271,6 +272,9 @@ public static class Physics2D
 {
     public const int AllLayers = -1;
 
+    // Overlap left between a separated body and the collider it rests on.
+    private const float LinearSlop = 0.005f;
+
     private sealed class Contact
     {
         public long Key;
@@ -377,7 +381,16 @@ public static class Physics2D
                 Vector2 normal;
                 if (Overlap(shapes[i], shapes[j], out point, out normal))
                 {
-                    current.Add(MakeContact(colliders[i], colliders[j], bodies[i], bodies[j], point, normal));
+                    Contact contact = MakeContact(colliders[i], colliders[j], bodies[i], bodies[j], point, normal);
+                    current.Add(contact);
+                    if (!contact.Trigger && bodies[j] == null)
+                    {
+                        Separate(bodies[i], normal, Depth(shapes[i], shapes[j], normal));
+                    }
+                    else if (!contact.Trigger && bodies[i] == null)
+                    {
+                        Separate(bodies[j], -normal, Depth(shapes[i], shapes[j], normal));
+                    }
                 }
             }
         }
@@ -389,6 +402,22 @@ public static class Physics2D
         foreach (Contact contact in previous.Values)
         {
             Dispatch(contact, "Exit");
+        }
+    }
+
+    // Moves a moving body out along the normal (from the collider toward the body), leaving a
+    // sliver of overlap so the contact stays, and drops its velocity into the collider.
+    private static void Separate(Rigidbody2D body, Vector2 normal, float depth)
+    {
+        if (body.isKinematic)
+        {
+            return;
+        }
+        body.position += normal * (depth - LinearSlop);
+        float into = Vector2.Dot(body.velocity, normal);
+        if (into < 0f)
+        {
+            body.velocity -= normal * into;
         }
     }
 
@@ -508,10 +537,8 @@ public static class Physics2D
         float best = float.MaxValue;
         foreach (Vector2 axis in new[] { a.AxisX, a.AxisY, b.AxisX, b.AxisY })
         {
-            float ra = Math.Abs(Vector2.Dot(a.AxisX, axis)) * a.Half.x + Math.Abs(Vector2.Dot(a.AxisY, axis)) * a.Half.y;
-            float rb = Math.Abs(Vector2.Dot(b.AxisX, axis)) * b.Half.x + Math.Abs(Vector2.Dot(b.AxisY, axis)) * b.Half.y;
             float distance = Vector2.Dot(d, axis);
-            float overlap = ra + rb - Math.Abs(distance);
+            float overlap = Extent(a, axis) + Extent(b, axis) - Math.Abs(distance);
             if (overlap <= 0f)
             {
                 return false;
@@ -523,5 +550,16 @@ public static class Physics2D
             }
         }
         return true;
+    }
+    // How far a must move along the normal (from b toward a) to clear b.
+    private static float Depth(Shape2D a, Shape2D b, Vector2 normal)
+    {
+        return Extent(a, normal) + Extent(b, normal) - Vector2.Dot(a.Center - b.Center, normal);
+    }
+
+    // Half the shape's width along a unit axis.
+    private static float Extent(Shape2D s, Vector2 axis)
+    {
+        return s.IsCircle ? s.Radius : Math.Abs(Vector2.Dot(s.AxisX, axis)) * s.Half.x + Math.Abs(Vector2.Dot(s.AxisY, axis)) * s.Half.y;
     }
 }
