@@ -22,6 +22,7 @@ public static class Program
 		}
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Engine.LevelLoader = Scene.Load;
+		Engine.Levels = Scene.LEVELS;
 		try
 		{
 			foreach (string raw in File.ReadAllLines(args[0]))

@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
 		Engine.ThrowOnException = true;
 		Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Engine.LevelLoader = Scene.Load;
+		Engine.Levels = Scene.LEVELS;
+		Engine.IsWebPlayer = false;
 		Scene.EventServerUrl = "";
 		PlayerPrefs.DeleteAll();
 		UnityEngine.Random.seed = 1;

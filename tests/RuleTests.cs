@@ -228,6 +228,20 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void WebSiteLockPassesOutsideTheWebPlayerAndInItOnlyFromTheListedAddress()
+	{
+		Assert.True(WebUtils.WebUrlCheck());
+		Engine.IsWebPlayer = true;
+		Engine.SrcValue = "web.unity3d";
+		Engine.AbsoluteURL = "http://elsewhere.example/demo/0.9/web.unity3d";
+		Assert.False(WebUtils.WebUrlCheck());
+		Engine.AbsoluteURL = "http://studio.example/demo/0.9/web.unity3d";
+		Assert.True(WebUtils.WebUrlCheck());
+		Engine.SrcValue = "copy.unity3d";
+		Assert.False(WebUtils.WebUrlCheck());
+	}
+
+	[Fact]
 	public void RangeNormaliserMapsItsInputRangeOntoItsOutputRange()
 	{
 		RangeNormaliser range = new RangeNormaliser().Set("m_inputLower", 2f).Set("m_inputUpper", 4f)

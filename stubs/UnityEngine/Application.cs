@@ -1,4 +1,5 @@
-// Stand-in for Unity's Application and NetworkReachability: level loading goes through Engine;
+// Stand-in for Unity's Application and NetworkReachability: level loading goes through Engine
+// (a level not in Engine.Levels logs an error and nothing loads); web player values come from Engine;
 // persistentDataPath comes from UNITY_PERSISTENT_DATA_PATH (default <current directory>/savedata).
 using System;
 using System.IO;
@@ -16,6 +17,11 @@ public static class Application
 {
     public static void LoadLevel(string name)
     {
+        if (Engine.Levels != null && !Engine.Levels.Contains(name))
+        {
+            Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            return;
+        }
         Engine.RequestLevel(name);
     }
 
@@ -37,7 +43,7 @@ public static class Application
     }
 
     public static NetworkReachability internetReachability => Engine.Reachability;
-    public static bool isWebPlayer => false;
-    public static string absoluteURL => "";
-    public static string srcValue => "";
+    public static bool isWebPlayer => Engine.IsWebPlayer;
+    public static string absoluteURL => Engine.AbsoluteURL;
+    public static string srcValue => Engine.SrcValue;
 }

@@ -16,6 +16,9 @@ public static class Engine
     // Builds in code the objects of the named level; called by Application.LoadLevel.
     public static Action<string> LevelLoader { get; set; }
 
+    // The levels in the build; Application.LoadLevel refuses any other name. Null: any name loads.
+    public static ICollection<string> Levels { get; set; }
+
     public static float FrameDeltaTime { get; set; } = 0.02f;
     public static int FrameCount => s_frameCount;
 
@@ -23,6 +26,11 @@ public static class Engine
     public static bool ThrowOnException { get; set; }
 
     public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+    // Application.isWebPlayer, absoluteURL and srcValue.
+    public static bool IsWebPlayer { get; set; }
+    public static string AbsoluteURL { get; set; } = "";
+    public static string SrcValue { get; set; } = "";
 
     // Texts drawn by GUI.Label / GUI.Button in the last OnGUI pass.
     public static IList<string> GuiLabels => s_guiLabels.AsReadOnly();
@@ -70,6 +78,7 @@ public static class Engine
             {
                 s_guiPassLabels = null;
                 s_guiPassButtons = null;
+                s_pendingClicks.Clear();
             }
             FlushDestroys();
         }
@@ -117,7 +126,8 @@ public static class Engine
         s_screenHeight = height;
     }
 
-    // The first GUI.Button with this text in a later OnGUI pass returns true, once.
+    // The first GUI.Button with this text in the next OnGUI pass returns true, once; the click is
+    // dropped if that pass draws no such button.
     public static void ClickButton(string text)
     {
         s_pendingClicks.Add(text);
@@ -125,8 +135,8 @@ public static class Engine
 
     // For tests: destroys every object at once (OnDisable/OnDestroy are sent, exceptions only
     // logged), clears pending destroys and loads, input, GUI state, physics contacts, resets time
-    // and the level. Host settings (LevelLoader, FrameDeltaTime, ThrowOnException, Reachability,
-    // screen size) and PlayerPrefs are left alone.
+    // and the level. Host settings (LevelLoader, Levels, FrameDeltaTime, ThrowOnException,
+    // Reachability, the web player values, screen size) and PlayerPrefs are left alone.
     public static void Reset()
     {
         bool throwOnException = ThrowOnException;
