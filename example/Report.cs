@@ -138,13 +138,18 @@ public static class Report
 	static void PrintCamera()
 	{
 		CameraController camera = Game.Camera;
-		Line("camera at {0}, car at {1}; settled {2}; nudge {3}; shake {4}", camera.transform.position, Game.Player.Position,
-			camera.IsSettled(), camera.Nudge.Offset, camera.Shake.Offset);
+		Line("camera at {0}, size {1:0.0}, car at {2}; settled {3}; nudge {4}", camera.transform.position,
+			camera.GetComponent<Camera>().orthographicSize, Game.Player.Position, camera.IsSettled(), camera.Nudge.Offset);
 		Camera2D view = camera.GetComponent<Camera2D>();
 		MapDirection.Bits outside;
-		bool inside = view.InBounds2D(Vector2.zero, out outside);
-		Line("view west {0:0.0} east {1:0.0} south {2:0.0} north {3:0.0}; origin in view {4} (outside to the {5}); background {6}",
-			view.BoundWest, view.BoundEast, view.BoundSouth, view.BoundNorth, inside, outside, camera.GetComponent<Camera>().backgroundColor);
+		bool inside = view.InBounds2D(Game.Player.Position, out outside);
+		int seen = 0, count = 0;
+		List<EntityBase>.Enumerator active;
+		Singleton<EntityManager>.Instance.GetActiveEntities(Utils.StringToHash("checkpoint"), out active);
+		for (; active.MoveNext(); count++)
+			seen += view.InBounds2D(active.Current.transform.position) ? 1 : 0;
+		Line("view west {0:0.0} east {1:0.0} south {2:0.0} north {3:0.0}; car in view {4} (outside to the {5}); checkpoints in view {6} of {7}; background {8}",
+			view.BoundWest, view.BoundEast, view.BoundSouth, view.BoundNorth, inside, outside, seen, count, camera.GetComponent<Camera>().backgroundColor);
 	}
 
 	static void PrintMap(float x, float y)

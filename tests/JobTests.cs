@@ -170,16 +170,24 @@ public class JobTests : GameTest
 	[Fact]
 	public void CameraSettlesOnTheStartBeforeTheCountdownAndFollowsTheCar()
 	{
-		StartGame().StartEndless(0);
+		StartGame();
+		Run("frames 5", "challenge 0 0 1");
 		Assert.False(Game.Camera.IsSettled());
-		while (Game.WaitingForStart)
+		Camera2D view = Game.Camera.GetComponent<Camera2D>();
+		for (int i = 0; i < 200 && Game.WaitingForStart; ++i)
+		{
 			Engine.Frame();
+			Assert.True(view.InBounds2D(Game.Player.Position));
+		}
 		Assert.True(Game.IsCountingDown);
 		Assert.True(Game.Camera.IsSettled());
+		Assert.All(ActiveCheckpoints(), checkpoint => Assert.True(view.InBounds2D(checkpoint.GetPosition())));
 
-		Run("auto 300");
-		Vector2 camera = Game.Camera.transform.position;
-		Assert.True((camera - (Vector2)Game.Player.Position).magnitude < 8);
+		for (int i = 0; i < 300; ++i)
+		{
+			Run("auto 1");
+			Assert.True(view.InBounds2D(Game.Player.Position));
+		}
 	}
 
 	[Fact]

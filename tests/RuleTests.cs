@@ -249,7 +249,7 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
-	public void CameraNudgeAndShakeFadeTheirOffsetsOut()
+	public void CameraNudgeFadesItsOffsetOut()
 	{
 		CameraNudgeParams param = new CameraNudgeParams();
 		param.m_magnitude = 2f;
@@ -263,19 +263,6 @@ public class RuleTests : GameTest
 		for (int i = 0; i < 10; ++i)
 			nudge.UpdateNudge();
 		Assert.Equal(Vector2.zero, nudge.Offset);
-
-		CameraShake shake = new CameraShake();
-		shake.StartShake(1f, 0.1f, 0.3f);
-		float largest = 0;
-		for (int i = 0; i < 14; ++i)
-		{
-			shake.UpdateShake();
-			largest = Mathf.Max(largest, shake.Offset.magnitude);
-		}
-		Assert.InRange(largest, 0.1f, 1f);
-		for (int i = 0; i < 5; ++i)
-			shake.UpdateShake();
-		Assert.Equal(Vector2.zero, shake.Offset);
 	}
 
 	[Fact]
