@@ -73,9 +73,13 @@ public static class Program
 				Game.Player.UISetCarDefinition(car);
 				break;
 			case "challenge":
+			case "bonus":
 				Game.GetChallengeControlData().UISetCurrentChallengeMap(Int(w, 1));
 				Game.GetChallengeControlData().UISetCurrentGroup(Int(w, 2));
-				Game.GetChallengeControlData().UIGetSelectedGroup().UISetCurrentChallenge(Int(w, 3));
+				if (w[0] == "bonus")
+					Game.GetChallengeControlData().UIGetSelectedGroup().UISetCurrentChallengeBonus(Int(w, 3));
+				else
+					Game.GetChallengeControlData().UIGetSelectedGroup().UISetCurrentChallenge(Int(w, 3));
 				Game.StartChallenge();
 				break;
 			case "tutorial": Game.StartTutorial(); break;

@@ -31,6 +31,7 @@ public static class Report
 			case "gui": Line("level {0}; labels [{1}]; buttons [{2}]", Application.loadedLevelName, string.Join(", ", Engine.GuiLabels), string.Join(", ", Engine.GuiButtons)); break;
 			case "sounds": Line("played [{0}]", string.Join(", ", MasterAudio.PlayedLog)); MasterAudio.PlayedLog.Clear(); break;
 			case "hud": PrintHud(); break;
+			case "screen": PrintScreen(); break;
 			case "devdata": PrintDevData(); break;
 			case "items": PrintItems(); break;
 			case "meta": PrintMeta(int.Parse(w[2])); break;
@@ -179,6 +180,20 @@ public static class Report
 		Line("tutorial arrow shown {0}; menu button opacity {1}, usable {2}; buy-game button shown {3}; support-us price \"{4}\"; title \"{5}\" at scale {6:0.00}",
 			Program.Ui<dfControl>("tutorialArrow").IsVisible, Program.Ui<dfControl>("menuButton").Opacity, Program.Ui<dfControl>("menuButton").IsInteractive,
 			Program.Ui<dfControl>("buyGame").IsVisible, Program.Ui<dfLabel>("cost").Text, Program.Ui<dfLabel>("title").Text, Program.Ui<dfLabel>("title").TextScale);
+	}
+
+	/// <summary>
+	/// The screen widgets: the scale XScaleModifayer gave its art, and the art placed 16 pixels in
+	/// from two corners of the main camera's view.
+	/// </summary>
+	static void PrintScreen()
+	{
+		Transform art = Program.Ui<Transform>("screenArt");
+		art.ScreenPlacement(ScreenPosition.UpperLeft, new Vector2(16, 16));
+		Vector3 upperLeft = art.position;
+		art.ScreenPlacement(ScreenPosition.LowerRight, new Vector2(16, 16));
+		Line("x-scaled art: scale {0:0.000} x {1:0.000}; art placed upper left at {2}, lower right at {3}; camera at {4}",
+			Program.Ui<Transform>("xScaled").localScale.x, Program.Ui<Transform>("xScaled").localScale.y, upperLeft, art.position, Camera.main.transform.position);
 	}
 
 	static void PrintDevData()

@@ -22,9 +22,13 @@ public class TallyController : MonoBehaviour
 
 	public void ShowResult()
 	{
-		m_targetValue = DriftGame.Instance.ModeControl.GetScore();
+		// A failed run scored nothing, whatever time it had left.
+		m_targetValue = DriftGame.Instance.PlayFailed ? 0 : DriftGame.Instance.ModeControl.GetScore();
 		m_tally.SetInitialValue();
 		m_tally.StartTally();
+		// StartTally completes only by counting, so a tally with nothing to count completes here.
+		if (m_targetValue == PrevValue)
+			TallyComplete();
 	}
 
 	/// <summary>

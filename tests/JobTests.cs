@@ -49,6 +49,12 @@ public class JobTests : GameTest
 		Assert.Equal(challenges.GetScore(), GameSave.GetHighScore("chal_0_0"));
 		Assert.Equal(1, GameSave.GetChallengeGroupProgression("group0"));
 		Assert.True(Game.ItemManager.Unlocks.IsUnlocked("stars_chal_0_0"));
+		Assert.False(Game.ItemManager.Unlocks.IsUnlocked("all_three_stars"));
+
+		Run("bonus 0 0 0", "play 1500");
+		Assert.Equal("bonus_0_0", challenges.GetCurrentEventId());
+		Assert.Equal(StarRating.TWO_STAR, challenges.GetRatingForLastGame());
+		Assert.Equal(challenges.GetScore(), GameSave.GetHighScore("bonus_0_0"));
 	}
 
 	[Fact]
@@ -205,6 +211,14 @@ public class JobTests : GameTest
 		Assert.Equal(score.ToString(), Program.Ui<dfLabel>("score").Text);
 		string stars = GameDefines.SPRITE_STARS[(int)Game.GetEndlessControlData().GetEarnedStarRating()];
 		Assert.Equal(stars, Program.Ui<dfSprite>("star").SpriteName);
+
+		Run("challenge 0 1 0");
+		while (!Game.InPlay)
+			Engine.Frame();
+		Run("frames 74", "keys 20 RIGHT", "frames 100");
+		Assert.True(Game.PlayFailed);
+		Assert.Equal("0", Program.Ui<dfLabel>("score").Text);
+		Assert.Equal(GameDefines.SPRITE_STARS[0], Program.Ui<dfSprite>("star").SpriteName);
 	}
 
 	[Fact]
