@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Developer settings behind DriftGame.Debug; all off unless set in the scene. With dev data in
-/// the game, its buttons save and mail the reference scores.
+/// the game, its button mails the reference scores (DriftGame.EndRun saves them).
 /// </summary>
 public class DebugMenu : DebugMenuBase
 {
@@ -18,10 +18,6 @@ public class DebugMenu : DebugMenuBase
 		DevData devData = DriftGame.Instance.DevData;
 		if (devData != null)
 		{
-			if (GUI.Button(new Rect(0, Screen.height - 40, 160, 40), "SAVE DEV DATA"))
-			{
-				devData.Save();
-			}
 			if (GUI.Button(new Rect(160, Screen.height - 40, 160, 40), "MAIL DEV DATA"))
 			{
 				devData.EmailData();
