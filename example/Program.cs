@@ -38,6 +38,7 @@ public static class Program
 		{
 			if (s_server != null)
 				s_server.Dispose();
+			Engine.Quit();
 			PlayerPrefs.Save();
 		}
 		return 0;
@@ -69,6 +70,12 @@ public static class Program
 			case "play": Auto(Int(w, 1), true); break;
 			case "car":
 				CarDefinition car = Game.ItemManager.GetCarDefinition(Int(w, 1));
+				if (!car.IsUnlocked())
+				{
+					Run(new[] { "show-unlock", car.Id });
+					Console.WriteLine("  " + car.Id + " is locked: " + Ui<dfLabel>("howToUnlock").Text);
+					break;
+				}
 				car.UISetSelectedColour(Int(w, 2));
 				Game.Player.UISetCarDefinition(car);
 				break;
@@ -92,7 +99,7 @@ public static class Program
 			case "spawn": Print("spawned", Singleton<EntityManager>.Instance.Spawn(w[1], w[2], Position(w, 3))); break;
 			case "particle": Print("spawned", Singleton<EntityManager>.Instance.SpawnParticle(w[1], Position(w, 2))); break;
 			case "despawn-all": Singleton<EntityManager>.Instance.DespawnAllOfType(w[1]); break;
-			case "restart": Engine.Reset(); Application.LoadLevel(Scene.LEVEL_MAIN); Frames(2); break;
+			case "restart": Engine.Quit(); Engine.Reset(); Application.LoadLevel(Scene.LEVEL_MAIN); Frames(2); break;
 			case "sleep": System.Threading.Thread.Sleep(Int(w, 1)); break;
 			case "call": Call(w); break;
 			case "text": Ui<dfLabel>(w[1]).Text = string.Join(" ", w, 2, w.Length - 2); Frames(1); break;
@@ -112,7 +119,8 @@ public static class Program
 
 	/// <summary>
 	/// What a GUI event binding does: calls a method of a component on the scene object of that
-	/// name, with the words after it as arguments.
+	/// name, with the words after it as arguments. The game's own object, which holds the unlock
+	/// manager and the modes that report to it, is out of reach.
 	/// </summary>
 	static void Call(string[] w)
 	{
@@ -120,7 +128,7 @@ public static class Program
 		{
 			System.Reflection.MethodInfo method = Array.Find(behaviour.GetType().GetMethods(), m => m.Name == w[2]
 				&& m.GetParameters().Length == w.Length - 3 && Array.TrueForAll(m.GetParameters(), p => p.ParameterType.IsPrimitive || p.ParameterType == typeof(string)));
-			if (behaviour.name == w[1] && method != null)
+			if (behaviour.name == w[1] && method != null && behaviour.GetComponent<DriftGame>() == null)
 			{
 				object[] args = new object[w.Length - 3];
 				for (int i = 0; i < args.Length; ++i)

@@ -169,6 +169,27 @@ public class DriftGame : Singleton<DriftGame>
 	}
 
 	/// <summary>
+	/// A game that is paused may be killed without notice, so it saves as it would on leaving.
+	/// </summary>
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+		{
+			OnApplicationQuit();
+		}
+	}
+
+	/// <summary>
+	/// Saves what EndRun does not see: unlocks reported after a run ended and acknowledgements made
+	/// in the menus.
+	/// </summary>
+	void OnApplicationQuit()
+	{
+		m_itemManager.Unlocks.Save();
+		PlayerPrefs.Save();
+	}
+
+	/// <summary>
 	/// Starts the challenge chosen through the ChallengeControl UI calls.
 	/// </summary>
 	public void StartChallenge()

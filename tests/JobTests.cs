@@ -129,10 +129,13 @@ public class JobTests : GameTest
 		UnlockManager unlocks = Game.ItemManager.Unlocks;
 		Assert.Equal("Unlock Blue Comet", Game.transform.FindChildRecursive("toast").GetComponentInChildren<dfLabel>().Text);
 		Assert.True(unlocks.IsAcknowledgeRequired(UnlockAcknowledgementPoint.GARAGE));
-		Run("ack GARAGE");
+		Run("ack GARAGE", "restart");
+		unlocks = Game.ItemManager.Unlocks;
 		Assert.False(unlocks.IsAcknowledgeRequired(UnlockAcknowledgementPoint.GARAGE));
 
-		Run("show-unlock car_pink", "buy");
+		Run("car 6 0", "buy");
+		Assert.Equal("car_red", Game.Player.CarDefinition.Id);
+		Assert.Throws<System.ArgumentException>(() => Run("call DriftGame(Clone) ReportUnlock purchase_pink"));
 		Assert.False(unlocks.IsUnlocked("purchase_pink"));
 		Game.StoreManager.TestCompletePurchase("com.drift.car.pink");
 		Assert.True(unlocks.IsUnlocked("purchase_pink"));
@@ -142,13 +145,13 @@ public class JobTests : GameTest
 	public void ChosenCarAndColourAreSavedAndPackedIntoScores()
 	{
 		StartGame();
-		Run("car 3 1", "restart");
+		Run("challenge 0 0 0", "play 1500", "car 1 1", "restart");
 
-		Assert.Equal("car_green", Game.Player.CarDefinition.Id);
-		Assert.Equal("car_green_1_tilt2", Game.Player.GetComponent<SpriteRenderer>().sprite.name);
+		Assert.Equal("car_blue", Game.Player.CarDefinition.Id);
+		Assert.Equal("car_blue_1_tilt2", Game.Player.GetComponent<SpriteRenderer>().sprite.name);
 		int score, car, colour;
 		Car.InterpretScoreMeta(Game.Player.AddScoreMeta(1234), out score, out car, out colour);
-		Assert.Equal(new[] { 1234, 3, 1 }, new[] { score, car, colour });
+		Assert.Equal(new[] { 1234, 1, 1 }, new[] { score, car, colour });
 	}
 
 	[Fact]
@@ -211,7 +214,7 @@ public class JobTests : GameTest
 	public void SubmittedScoreComesBackOnTheLeaderboardWithItsCarAndColour()
 	{
 		StartGame();
-		Run("car 3 1", "challenge 0 0 0", "play 1500");
+		Run("challenge 0 0 0", "play 1500", "car 1 1", "challenge 0 0 0", "play 1500");
 
 		GameServicesLeaderboard board = Game.GameServices.GetLeaderboard();
 		board.Init("lb_chal_0_0", GCBoardTimeSpan.ALL_TIME, GCCollectionType.GLOBAL);
@@ -219,7 +222,7 @@ public class JobTests : GameTest
 		Assert.Equal(GameServicesLeaderboard.LoadState.LOADED, board.State);
 		GameServicesLeaderboard.GameServicesLeaderboardRow row = board.GetRow(board.PlayerIndex);
 		Assert.Equal(GameSave.GetHighScore("chal_0_0"), row.Score);
-		Assert.Equal("car_green", row.CarDefinition.Id);
+		Assert.Equal("car_blue", row.CarDefinition.Id);
 		Assert.Equal(1, row.Colour);
 	}
 

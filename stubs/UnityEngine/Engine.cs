@@ -92,6 +92,13 @@ public static class Engine
         }
     }
 
+    // The player leaves: OnApplicationQuit to the running scripts. The host calls it before it
+    // exits or resets the scene.
+    public static void Quit()
+    {
+        Broadcast("OnApplicationQuit");
+    }
+
     // Marks a hierarchy as an asset outside the scene: no messages, not found, not unloaded.
     // Call it on a fresh root before adding components and children.
     public static void MakePrefab(GameObject root)
