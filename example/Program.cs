@@ -61,6 +61,7 @@ public static class Program
 			case "fresh": PlayerPrefs.DeleteAll(); File.Delete(Path.Combine(Application.persistentDataPath, new GA_Archive().FILE_NAME)); break;
 			case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
 			case "server": StartServer(w); break;
+			case "provider": Scene.ServicesProvider = (GameServices.GameServicesProvider)Enum.Parse(typeof(GameServices.GameServicesProvider), w[1]); break;
 			case "level": Application.LoadLevel(w[1]); break;
 			case "frames": Frames(Int(w, 1)); break;
 			case "keys": Frames(Int(w, 1), Keys(w, 2)); break;
@@ -165,8 +166,12 @@ public static class Program
 		s_server = new EventServer(EventServer.FindFreePort());
 		s_server.Password = Scene.EventServerPassword;
 		s_server.IntervalSeconds = Int(w, 1);
-		s_server.ProtocolVersion = 1;
-		s_server.Events = w.Length > 2 ? new List<string>(w).GetRange(2, w.Length - 2).ToArray() : new string[0];
+		List<string> events = new List<string>(w);
+		int protocol = events.IndexOf("protocol");
+		s_server.ProtocolVersion = protocol > 0 ? Int(w, protocol + 1) : 1;
+		if (protocol > 0)
+			events.RemoveRange(protocol, 2);
+		s_server.Events = events.Count > 2 ? events.GetRange(2, events.Count - 2).ToArray() : new string[0];
 		s_server.News = new EventServer.NewsItem(1, "Welcome to the daily events", "http://127.0.0.1/news", "http://127.0.0.1/news2");
 		s_server.Start();
 		Scene.EventServerUrl = s_server.Url;

@@ -37,6 +37,7 @@ public static class Report
 			case "pools": PrintPools(); break;
 			case "services": PrintServices(); break;
 			case "rules": PrintRules(float.Parse(w[2])); break;
+			case "picks": PrintPicks(int.Parse(w[2])); break;
 			default: throw new ArgumentException("Unknown report " + w[1]);
 		}
 	}
@@ -113,9 +114,9 @@ public static class Report
 	{
 		DailyEvent daily = Game.DailyChallenge;
 		EventBase ev = daily.GetDailyEvent();
-		Line("status {0}; event {1}, next {2}; time left {3} ({4} s); can submit {5}; leaderboard {6}", daily.GetEventStatus(),
+		Line("status {0}; event {1}, next {2}; time left {3} ({4} s); can submit {5}; leaderboard {6} (sequence {7})", daily.GetEventStatus(),
 			ev != null ? ev.Id : "none", daily.GetNextEventName(), daily.GetTimeTillNextString(), daily.GetSecondsRemaining(),
-			daily.CanSubmit(), daily.GetLeaderboardId());
+			daily.CanSubmit(), daily.GetLeaderboardId(), ((EventServerUpdate)daily.Get("m_serverUpdate")).Seq);
 		Line("plays {0}; daily stars {1}; star in last play {2}; notification requests {3}", daily.GetNumPlays(), daily.GetStarsEarned(),
 			daily.GotStarInLastPlay, IOSNotificationController.PermissionRequests);
 		Line("news \"{0}\" {1}, new {2}", daily.News.GetNews(), daily.News.GetUrl(), daily.News.IsNewNews());
@@ -126,8 +127,12 @@ public static class Report
 		foreach (GA_Submit.Item item in GA_Queue.Items)
 		{
 			StringBuilder fields = new StringBuilder();
-			foreach (System.Collections.DictionaryEntry entry in item.Parameters)
-				fields.Append(entry.Key + "=" + entry.Value + " ");
+			List<string> keys = new List<string>();
+			foreach (object key in item.Parameters.Keys)
+				keys.Add((string)key);
+			keys.Sort(StringComparer.Ordinal);
+			foreach (string key in keys)
+				fields.Append(key + "=" + item.Parameters[key] + " ");
 			Line("{0}: {1}", item.Type, fields);
 		}
 		string archive = System.IO.Path.Combine(Application.persistentDataPath, new GA_Archive().FILE_NAME);
@@ -243,9 +248,29 @@ public static class Report
 		string text = timer.ToString();
 		timer.SetAccuracy(TimerString.Accuracy.HUNDREDTHS);
 		Line("{0} s shows as {1}, with hundredths {2}; as a challenge score {3}", seconds, text, timer, ChallengeControl.TimeToScore(seconds));
-		RangeNormaliser range = new RangeNormaliser();
-		Line("normalised over 0..1: {0}; {1} degrees point along {2}, which heads {3:0.0} degrees", range.Normalise(seconds),
+		RangeNormaliser range = new RangeNormaliser().Set("m_inputUpper", 100f);
+		Line("normalised over 0..100: {0}; {1} degrees point along {2}, which heads {3:0.0} degrees", range.Normalise(seconds),
 			seconds, seconds.DegreesToVector(), seconds.DegreesToVector().ToDegrees());
 		Line("web site lock passes: {0}", WebUtils.WebUrlCheck());
+	}
+
+	static RegrowthSelector s_selector = new RegrowthSelector(3, new RegrowthSelectionParams(1f, 1f, 0f));
+
+	/// <summary>
+	/// Picks from three items as the prototype's spawn controller does: a picked item's chance drops
+	/// to 0 and regrows over a second.
+	/// </summary>
+	static void PrintPicks(int picks)
+	{
+		StringBuilder text = new StringBuilder();
+		for (int i = 0; i < picks; ++i)
+		{
+			s_selector.Update();
+			text.Append(s_selector.Select() + " ");
+		}
+		StringBuilder chances = new StringBuilder();
+		foreach (RegrowthSelector.Selection selection in (RegrowthSelector.Selection[])s_selector.Get("m_selections"))
+			chances.Append(selection.CurrentChance.ToString("0.00") + " ");
+		Line("at {0:0.00} s picked {1}; chances now {2}", Time.time, text, chances);
 	}
 }

@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
 		Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Engine.LevelLoader = Scene.Load;
 		Scene.EventServerUrl = "";
+		Scene.ServicesProvider = GameServices.GameServicesProvider.GOOGLE_PLAY;
 		PlayerPrefs.DeleteAll();
 		UnityEngine.Random.seed = 1;
 		// Analytics keeps its submit time and queue in statics, which outlive a test.

@@ -224,6 +224,19 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
+	public void GameCenterScoreComesBackOnTheBoardNamedAfterTheChallengeWithItsColour()
+	{
+		Run("provider GAME_CENTER", "level main", "frames 2", "car 0 1", "challenge 0 0 0", "play 1500");
+
+		GameServicesLeaderboard board = Game.GameServices.GetLeaderboard();
+		board.Init("chal_0_0", GCBoardTimeSpan.ALL_TIME, GCCollectionType.GLOBAL);
+		Assert.True(Game.GameServices.LoadLeaderboard(board));
+		GameServicesLeaderboard.GameServicesLeaderboardRow row = board.GetRow(board.PlayerIndex);
+		Assert.Equal(GameSave.GetHighScore("chal_0_0"), row.Score);
+		Assert.Equal(1, row.Colour);
+	}
+
+	[Fact]
 	public void AnalyticsEventsAreQueuedAndArchivedWhenSubmitted()
 	{
 		StartGame();

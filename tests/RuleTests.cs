@@ -187,6 +187,21 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void DailyEventStatusAsksForAnUpdateOnANewerProtocolAndTellsWhenOffline()
+	{
+		Run("server 86400 protocol 2 arena_timeext");
+		StartGame();
+		for (int i = 0; i < 100 && !Game.DailyChallenge.HasValidEvent(); ++i)
+		{
+			System.Threading.Thread.Sleep(20);
+			Engine.Frame();
+		}
+		Assert.Equal(DailyEvent.EventStatus.UPDATE_REQUIRED, Game.DailyChallenge.GetEventStatus());
+		Run("offline");
+		Assert.Equal(DailyEvent.EventStatus.NOT_CONNECTED, Game.DailyChallenge.GetEventStatus());
+	}
+
+	[Fact]
 	public void UnlocksAreSavedAndAcknowledgedAcrossARestart()
 	{
 		UnlockManager unlocks = StartGame().ItemManager.Unlocks;
