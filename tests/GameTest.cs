@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
 		Engine.Levels = Scene.LEVELS;
 		Engine.IsWebPlayer = false;
 		Scene.EventServerUrl = "";
+		Scene.ServicesProvider = GameServices.GameServicesProvider.GOOGLE_PLAY;
 		PlayerPrefs.DeleteAll();
 		UnityEngine.Random.seed = 1;
 		// Analytics keeps its submit time and queue in statics, which outlive a test.
