@@ -354,5 +354,7 @@ public class RuleTests : GameTest
 		}
 		Assert.True(Game.Player.IsStuck());
 		Assert.True(nudged);
+		Engine.Frames(50);
+		Assert.True(Game.Player.Position.y < 28f);
 	}
 }

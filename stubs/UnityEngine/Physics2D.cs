@@ -551,6 +551,7 @@ public static class Physics2D
         }
         return true;
     }
+
     // How far a must move along the normal (from b toward a) to clear b.
     private static float Depth(Shape2D a, Shape2D b, Vector2 normal)
     {
