@@ -127,12 +127,10 @@ public class Analytics
 
     internal static void SubmitPoint()
     {
-        // Time.timeSinceLevelLoad restarts at each level load but m_lastSubmitTime keeps its
-        // value. After a load, nothing is submitted until the new clock passes the old stamp plus
-        // 30 seconds.
-        if( (Time.timeSinceLevelLoad - m_lastSubmitTime) > m_minSubmitInterval )
+        // Time.time runs on across level loads, as m_lastSubmitTime does.
+        if( (Time.time - m_lastSubmitTime) > m_minSubmitInterval )
         {
-            m_lastSubmitTime = Time.timeSinceLevelLoad;
+            m_lastSubmitTime = Time.time;
             GA_Queue.ForceSubmit();
         }
     }

@@ -427,7 +427,7 @@ public class Car : MonoBehaviour
             if(m_turboParticles == null || carDef.m_turboParticle.name != m_turboParticles.name)
             {
                 if(m_turboParticles != null)
-                    Destroy(m_turboParticles);
+                    Destroy(m_turboParticles.gameObject);
                 m_turboParticles        = Instantiate(carDef.m_turboParticle) as ParticleSystem;
                 // Instantiate renames the clone, so it is given the prefab's name back for the
                 // comparison above to match next time.
@@ -519,7 +519,8 @@ public class Car : MonoBehaviour
         {
             for(int i=0; i<m_physicsModels.Length; i++)
             {
-                DestroyImmediate(m_physicsModels[i].gameObject); 
+                if(m_physicsModels[i] != null)
+                    DestroyImmediate(m_physicsModels[i].gameObject); 
             }
         }
         // One physics model per TerrainType, indexed by the enum value. An entry stays null when

@@ -80,9 +80,9 @@ internal class EventServerUpdate
 	{
 		if (eventData != null)
 		{														
-			m_jsonData = eventData;												
-			if (m_jsonData.list != null && m_jsonData.list.Count >= KEY_TOTAL)
+			if (eventData.list != null && eventData.list.Count >= KEY_TOTAL)
 			{
+				m_jsonData = eventData;												
 				UpdateFromJson(m_jsonData, true);
 				// The server sends seconds until rollover; the absolute epoch time is written back
 				// so a saved copy still holds after a restart.

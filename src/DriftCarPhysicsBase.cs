@@ -39,7 +39,7 @@ public class DriftCarPhysicsBase : MonoBehaviour {
     {
         get
         {
-            return m_parent.Driver.DriveState;
+            return m_parent.Driver.DriveStatePrev;
         }
     }
 

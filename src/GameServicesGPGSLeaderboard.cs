@@ -1,9 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Google Play leaderboard view. Rows come from the score list of the last SetData call, keyed by
-/// rank.
+/// rank from the first rank loaded.
 /// </summary>
 public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
 {
@@ -13,6 +14,7 @@ public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
 	Dictionary<int,GPScore> m_scores;
 
 	int m_playerIndex = -1;
+	int m_firstRank = 1;
 
 	public GameServicesGPGSLeaderboard ()
 	{
@@ -22,8 +24,8 @@ public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
 	{
 		if(m_scores != null) {
 			GPScore gps;
-			// Score list keys start at 1, so row 0 is looked up as key 1.
-			int humanIndex = index+1; //START AT 1 for GPGS
+			// Score list keys are ranks, so row 0 is looked up as the first loaded rank.
+			int humanIndex = index+m_firstRank;
 			if( m_scores.TryGetValue(humanIndex, out gps) && gps != null) { 
 				GooglePlayerTemplate templa = GooglePlayManager.instance.GetPlayerById(gps.playerId);
 				if(templa != null) {
@@ -65,8 +67,10 @@ public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
 
 			m_playerIndex = gCLeaderBoard.GetCurrentPlayerRank(GameServicesGPGS.TranslateTimeSpan(m_collectionTimeSpan), GameServicesGPGS.TranslateCollectionType(m_collectionType));
 
-			// Turns the 1-based rank into a 0-based row index, so rank 3 becomes index 2.
-			m_playerIndex -= 1;
+			// The list is centred on the player, so its lowest rank is row 0: with ranks 30 to 54,
+			// rank 42 becomes index 12.
+			m_firstRank = m_scores.Count > 0 ? m_scores.Keys.Min() : 1;
+			m_playerIndex -= m_firstRank;
 			BaseSetLoaded();
 		}
 		else {

@@ -97,6 +97,7 @@ public class RegrowthSelector
 	public void Update()
 	{
 		float dt = Time.time - m_lastSelectionTime;
+		m_lastSelectionTime = Time.time;
 		
 		m_totalChance = 0.0f;
 		for(int i = 0; i < m_selections.Length; i++)
@@ -118,7 +119,7 @@ public class RegrowthSelector
 		{
 			Selection sel = m_selections[i];
 			
-			current += sel.CurrentChance;
+			current += sel.IsSelectable() ? sel.CurrentChance : 0.0f;
 			if(r < current)
 			{
 				sel.Selected();

@@ -17,12 +17,13 @@ public class TimerString
 	public TimerString()
 	{
 		m_seconds = 0.0f;
+		UpdateString();
 	}
 	
 	public void SetAccuracy(Accuracy acc)
 	{
 		m_acc = acc;
-		SetTime(m_seconds);
+		UpdateString();
 	}
 	
 	public void SetTime(float seconds)

@@ -133,15 +133,15 @@ public class UIStarControl : MonoBehaviour
         {
             if (m_useArenaStars)
             {
-                m_starSprite.SpriteName = GameDefines.SPRITE_STARS_ARENA[m_newRating];
+                m_starSprite.SpriteName = GameDefines.SPRITE_STARS_ARENA[newRating];
             }
             else if (m_isEventStar)
             {
-                m_starSprite.SpriteName = GameDefines.SPRITE_STARS_EVENT[m_newRating];
+                m_starSprite.SpriteName = GameDefines.SPRITE_STARS_EVENT[newRating];
             }
             else
             {
-                m_starSprite.SpriteName = GameDefines.SPRITE_STARS[m_newRating];
+                m_starSprite.SpriteName = GameDefines.SPRITE_STARS[newRating];
             }
             m_buttons.Show();
         }

@@ -15,8 +15,8 @@ public class pelrinexPoolManager : MonoBehaviour {
     public static pelrinexPoolManager Instance { get { return s_instance; } private set { s_instance = value; } }
 
     /// <summary>
-    /// Static, so registrations are shared by every instance and outlive it until the next scene
-    /// load.
+    /// Static, so registrations are shared by every instance until the manager that made them is
+    /// destroyed.
     /// </summary>
     private static Dictionary<string, PrefabPool> Pools = new Dictionary<string, PrefabPool>();
 
@@ -37,11 +37,12 @@ public class pelrinexPoolManager : MonoBehaviour {
         }
     }
 
-    void OnLevelWasLoaded()
+    void OnDestroy()
     {
-        // Clears every registration on scene load; until pools are registered again, Spawn by
-        // GameObject instantiates and Despawn destroys.
-        Pools.Clear();
+        // The registrations go with the manager that made them, as a scene load destroys it; until
+        // a new manager registers its pools, Spawn by GameObject instantiates and Despawn destroys.
+        if (Instance == this)
+            Pools.Clear();
     }
 
     //provides a singleton for each PrefabPool defined

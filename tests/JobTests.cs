@@ -160,6 +160,12 @@ public class JobTests : GameTest
 		int score, car, colour;
 		Car.InterpretScoreMeta(Game.Player.AddScoreMeta(1234), out score, out car, out colour);
 		Assert.Equal(new[] { 1234, 1, 1 }, new[] { score, car, colour });
+
+		// A car with no prefab for some terrains can be chosen and left again.
+		CarDefinition red = Game.ItemManager.GetCarDefinition(0);
+		red.Set("m_physicsPrefabs", new[] { red.GetPhysicsPrefab(TerrainType.ROAD) });
+		Run("car 0 0", "car 1 1");
+		Assert.Equal("car_blue", Game.Player.CarDefinition.Id);
 	}
 
 	[Fact]
@@ -176,6 +182,15 @@ public class JobTests : GameTest
 		entities.DespawnAllOfType("checkpoint");
 		Assert.Empty(ActiveCheckpoints());
 		Assert.NotNull(entities.SpawnParticle("mudSplash", Vector3.zero));
+
+		// Each prototype scene's pool manager pools its sparks.
+		foreach (string level in new[] { Scene.LEVEL_PROTO, Scene.LEVEL_PROTO_2 })
+		{
+			Run("level " + level, "frames 1", "call ProtoGame InitPerProto", "frames 1");
+			GameObject spark = pelrinexPoolManager.Spawn("spark");
+			Assert.False(spark == null);
+			Assert.True(pelrinexPoolManager.PoolExists(spark));
+		}
 	}
 
 	[Fact]

@@ -268,6 +268,7 @@ public class RuleTests : GameTest
 	[Fact]
 	public void RegrowthSelectorDoesNotPickAnItemAgainUntilItRegrows()
 	{
+		Engine.Frames(1);
 		RegrowthSelector selector = new RegrowthSelector(2, new RegrowthSelectionParams(1f, 1f, 0f));
 		selector.Update();
 		int first = selector.Select();
@@ -284,6 +285,17 @@ public class RuleTests : GameTest
 			picks.Add(selector.Select());
 		}
 		Assert.Contains(1, picks);
+
+		// An item regrows only by the time since the last update, and is passed over while locked out.
+		selector = new RegrowthSelector(2, new RegrowthSelectionParams(1f, 1f, 1.5f));
+		RegrowthSelector.Selection locked = ((RegrowthSelector.Selection[])selector.Get("m_selections"))[0];
+		selector.Update();
+		locked.Selected();
+		selector.Update();
+		Assert.Equal(0f, locked.CurrentChance);
+		Engine.Frames(60);
+		selector.Update();
+		Assert.Equal(1, selector.Select());
 	}
 
 	[Fact]

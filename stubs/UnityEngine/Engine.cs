@@ -586,18 +586,13 @@ public static class Engine
         s_levelLoading = true;
         try
         {
-            List<GameObject> survivors = new List<GameObject>();
             foreach (GameObject go in s_objects.ToArray())
             {
                 if (go.m_destroyed || (object)go.transform.m_parent != null || go.IsPrefab)
                 {
                     continue;
                 }
-                if (go.m_dontDestroyOnLoad)
-                {
-                    survivors.Add(go);
-                }
-                else
+                if (!go.m_dontDestroyOnLoad)
                 {
                     DestroyNow(go);
                 }
@@ -629,19 +624,6 @@ public static class Engine
                 if (!go.m_destroyed)
                 {
                     RefreshObject(go);
-                }
-            }
-            foreach (GameObject root in survivors)
-            {
-                if (!root.m_destroyed)
-                {
-                    foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>())
-                    {
-                        if (script.m_awoken && !script.m_destroyed)
-                        {
-                            Send(script, "OnLevelWasLoaded", index, typeof(int));
-                        }
-                    }
                 }
             }
         }
