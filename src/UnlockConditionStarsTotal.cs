@@ -64,36 +64,3 @@ public class UnlockConditionStarsTotal : UnlockConditionBase
 		}
 	}
 }
-
-[Serializable]
-public class UnlockConditionAllStarsMin : UnlockConditionBase
-{
-	[SerializeField]
-	private StarRating m_starsMin = StarRating.THREE_STAR;
-
-	/// <summary>
-	/// Returns true only while locked and the check passes; an already unlocked condition always
-	/// reports false.
-	/// </summary>
-	internal bool ReportStar()
-	{
-		if (m_locked)
-		{
-			if (EvaluateInitialIsUnlocked())
-			{
-				return true;
-			}
-		}
-
-		return false;
-	}
-
-	protected override bool EvaluateInitialIsUnlocked()
-	{
-		StarRating lowestStartRating = DriftGame.Instance.GetChallengeControlData().GetLowestStarRating();
-
-		// Relies on StarRating ordering, so every challenge must have at least m_starsMin,
-		// including the lowest one.
-		return lowestStartRating >= m_starsMin;
-	}
-}
