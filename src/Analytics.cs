@@ -116,12 +116,12 @@ public class Analytics
         GA.API.Design.NewEvent( m_string.ToString(), 1f );
     }
 
-    internal static void RegisterEventUnlock( string p )
+    internal static void RegisterEventUnlock( string unlockId )
     {
         m_string.Clear();
         m_string.Append( UNLOCK );
         m_string.Append( ':' );
-        m_string.Append( p );
+        m_string.Append( unlockId );
         GA.API.Design.NewEvent( m_string.ToString(), 1f );
     }
 

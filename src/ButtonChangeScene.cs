@@ -6,10 +6,10 @@ public class ButtonChangeScene : MonoBehaviour {
 	}
 
     /// <summary>
-    /// proto is a scene name and must be listed in the build settings.
+    /// sceneName must be listed in the build settings.
     /// </summary>
-    public void ChangeScene(string proto)
+    public void ChangeScene(string sceneName)
     {
-        Application.LoadLevel(proto);
+        Application.LoadLevel(sceneName);
     }
 }

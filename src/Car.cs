@@ -1001,13 +1001,13 @@ public class Car : MonoBehaviour
         DriftGame.Instance.ItemManager.Unlocks.ReportGrind(UnlockConditionGrindey.GrindType.DISTANCE, m_carStats.DistanceKM );
     }
 
-    internal void SetVisible( bool p )
+    internal void SetVisible( bool visible )
     {
-        m_spriteRender.enabled      = p;
-        m_shadowRenderer.enabled    = p;
+        m_spriteRender.enabled      = visible;
+        m_shadowRenderer.enabled    = visible;
         // Particles stop when hidden, and FixedUpdate skips all work while m_visible is false.
-        if(!p) { StopAllParticles(TerrainType.TOTAL); }
-        m_visible                   = p;
+        if(!visible) { StopAllParticles(TerrainType.TOTAL); }
+        m_visible                   = visible;
     }
 
     internal void SetHQMode( bool hq )

@@ -177,15 +177,15 @@ public class ChallengeControl : ControlBase
 				// shows as "3.00". A non-positive time or a missing challenge gives an empty
 				// string.
 				t += 0.005f;
-				int pok = (int)(t * 100f);
-				int mad = pok / 100;
-				int cow = pok - mad * 100;
+				int totalHundredths = (int)(t * 100f);
+				int wholeSeconds = totalHundredths / 100;
+				int hundredths = totalHundredths - wholeSeconds * 100;
 				StringBuilder builder = new StringBuilder(8);
-				builder.AppendPositiveInt(mad);
+				builder.AppendPositiveInt(wholeSeconds);
 				builder.Append('.');
-				if (cow < 10)
+				if (hundredths < 10)
 					builder.Append('0');
-				builder.AppendPositiveInt(cow);
+				builder.AppendPositiveInt(hundredths);
 				return builder.ToString();
 			}
 		}
@@ -479,8 +479,8 @@ public class ChallengeControl : ControlBase
 				// different value: sequences 2,2,2,3 give 3.
 				for (int i = m_currentCheckpointIndex + 1; i < m_numSequenceCheckpoints; ++i)
 				{
-					ChallengeCheckPoint checkPoint2 = m_sequenceCheckPoints[i];
-					if (checkPoint2.m_sequence == sequence)
+					ChallengeCheckPoint nextCheckPoint = m_sequenceCheckPoints[i];
+					if (nextCheckPoint.m_sequence == sequence)
 					{
 						m_numToHitInNextGroup++;
 					}
@@ -491,8 +491,8 @@ public class ChallengeControl : ControlBase
 				}
 			bool first = m_lastSpawned == null;
 			
-			int endInscan = m_currentCheckpointIndex + m_numToHitInNextGroup - 1;
-			for (int i = m_currentCheckpointIndex; i < m_numSequenceCheckpoints && i <= endInscan ; ++i)
+			int lastIndexInGroup = m_currentCheckpointIndex + m_numToHitInNextGroup - 1;
+			for (int i = m_currentCheckpointIndex; i < m_numSequenceCheckpoints && i <= lastIndexInGroup ; ++i)
 			{
 				ChallengeCheckPoint checkpoint = m_sequenceCheckPoints[i];
 				if (checkpoint.m_sequence != sequence
@@ -671,11 +671,11 @@ public class ChallengeControl : ControlBase
 	internal Challenge FindChallengeByName(string name)
 	{
 		Challenge foundChallenge;
-		int foundWithChalIndex;
+		int foundGroupIndex;
 		
 		for ( int i=0; i < m_challengeMapAreas.Count; ++i )
 		{
-			if ( m_challengeMapAreas[i].FindChallengeById( name, out foundChallenge, out foundWithChalIndex ) )
+			if ( m_challengeMapAreas[i].FindChallengeById( name, out foundChallenge, out foundGroupIndex ) )
 				return foundChallenge;
 		}
 		return null;
@@ -721,11 +721,11 @@ public class ChallengeControl : ControlBase
 		for (int map = 0; map < m_challengeMapAreas.Count; ++map)
 		{
 			Challenge foundChallenge;
-			int foundWithChalIndex;
-			if (m_challengeMapAreas[map].FindChallengeById(eventID, out foundChallenge, out foundWithChalIndex))
+			int foundGroupIndex;
+			if (m_challengeMapAreas[map].FindChallengeById(eventID, out foundChallenge, out foundGroupIndex))
 			{
 				UISetCurrentChallengeMap(map);
-				UISetCurrentGroup(foundWithChalIndex);
+				UISetCurrentGroup(foundGroupIndex);
 				GetCurrentChallengeGroup().UISetCurrentChallenge(currentEvent.Id);
 			}
 		}

@@ -255,17 +255,17 @@ public class ChallengeGroup : ItemBase
 		GameSave.SetChallengeGroupLastPlayed(name, m_currentChallengeIndex);
 	}
 
-	internal Challenge FindChallengeById(string name)
+	internal Challenge FindChallengeById(string id)
 	{
 		for (int i = 0; i < m_challenges.Length; ++i)
 		{
-			if (m_challenges[i].Id == name)
+			if (m_challenges[i].Id == id)
 				return m_challenges[i];
 		}
 
 		for (int i = 0; i < m_bonusChallenges.Length; ++i)
 		{
-			if (m_bonusChallenges[i].Id == name)
+			if (m_bonusChallenges[i].Id == id)
 				return m_bonusChallenges[i];
 		}
 		return null;

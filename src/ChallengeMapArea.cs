@@ -135,14 +135,14 @@ public class ChallengeMapArea : ItemBase
     }
 
     
-    internal bool FindChallengeById(string name, out Challenge chal, out int groupIndex)
+    internal bool FindChallengeById(string id, out Challenge chal, out int groupIndex)
     {
         // The first match wins. When nothing is found, chal is null and groupIndex is 0.
         groupIndex = 0;
         chal = null;
         for (int i = 0; i < m_challengeGroups.Length; i++)
         {
-            chal = m_challengeGroups[i].FindChallengeById(name);
+            chal = m_challengeGroups[i].FindChallengeById(id);
             if (chal != null)
             {
                 groupIndex = i;
@@ -157,11 +157,11 @@ public class ChallengeMapArea : ItemBase
     internal int GetPercentComplete()
     {
         int total = 0;
-        int c = 0;
-        CountChallenges(ref c, ref total);
+        int complete = 0;
+        CountChallenges(ref complete, ref total);
         // Integer division rounds down, so 2 of 3 done gives 66. A total of zero throws
         // DivideByZeroException.
-        return (100 * c) / total;
+        return (100 * complete) / total;
     }
 
     // Returns the lowest star rating over all groups.
@@ -184,11 +184,11 @@ public class ChallengeMapArea : ItemBase
 
     internal bool IsCompleted()
     {
-        int total=0, c=0;
-        CountChallenges(ref c,ref total);
+        int total=0, complete=0;
+        CountChallenges(ref complete,ref total);
 
         // An area with no challenges counts as completed, since 0 >= 0.
-        return (c>=total);
+        return (complete>=total);
     }
 
     // Return total stars earned.

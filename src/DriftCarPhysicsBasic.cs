@@ -233,16 +233,16 @@ public class DriftCarPhysicsBasic : DriftCarPhysicsBase {
 
         // Sideways speed: total speed times the sine of the slip angle, with its sign giving the
         // side.
-        float dampenDirection = wheelSpeed * Mathf.Sin(ExtensionsFloat.ToRadians(angle));
-        m_absSlipMag = (dampenDirection).Abs();
+        float lateralSpeed = wheelSpeed * Mathf.Sin(ExtensionsFloat.ToRadians(angle));
+        m_absSlipMag = (lateralSpeed).Abs();
 
         // Dividing by deltaTime scales the push to cancel the sideways speed within one step,
         // times grip. Regrip time lowers the slip fed to the curve; at 1 it reaches 0.
-        Vector2 slidingForce = transform.right * (dampenDirection) / Time.deltaTime *
-                               GetSlipValue(m_absSlipMag - m_regripTimer * (dampenDirection).Abs());
+        Vector2 slidingForce = transform.right * (lateralSpeed) / Time.deltaTime *
+                               GetSlipValue(m_absSlipMag - m_regripTimer * (lateralSpeed).Abs());
         m_body.AddForce(slidingForce);
 
-        m_lateralForce = slidingForce.magnitude * (dampenDirection).Sign();
+        m_lateralForce = slidingForce.magnitude * (lateralSpeed).Sign();
     }
 
     public override float GetSlipMag()

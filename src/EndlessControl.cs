@@ -104,9 +104,9 @@ public class EndlessControl : ControlBase
 		aimDir *= m_endlessDef.Creep.m_spawnDistanceMax + m_distanceCreepTimer;
 
 		// Invert aim if on boundaries
-		Vector3 playerClampingVector = mapBounds.GetClampingVector(lastPos + aimDir);
-		if (playerClampingVector.x > 0 || playerClampingVector.x < 0) aimDir.x *= -1;
-		if (playerClampingVector.y > 0 || playerClampingVector.y < 0) aimDir.y *= -1;
+		Vector3 aimClampingVector = mapBounds.GetClampingVector(lastPos + aimDir);
+		if (aimClampingVector.x > 0 || aimClampingVector.x < 0) aimDir.x *= -1;
+		if (aimClampingVector.y > 0 || aimClampingVector.y < 0) aimDir.y *= -1;
 
 		float baseAngle = aimDir.ToDegrees();
 		float interval = 360.0f / numToSpawn;
@@ -114,11 +114,11 @@ public class EndlessControl : ControlBase
 		// never swap order. With 5 checkpoints the interval is 72 and the jitter is ±34.5 degrees.
 		float intervalOffset = (interval - 3) * 0.5f;
 
-		for (int istc = 0; istc < numToSpawn; istc++) {
-			bool isOnAim = istc == 0;
+		for (int i = 0; i < numToSpawn; i++) {
+			bool isOnAim = i == 0;
 			float angle = baseAngle;
 			if (!isOnAim) {
-				angle = baseAngle + interval * istc;
+				angle = baseAngle + interval * i;
 				angle += UnityEngine.Random.Range(-intervalOffset, intervalOffset);
 			}
 
@@ -531,8 +531,8 @@ public class EndlessControl : ControlBase
 		// Make sure the player has space to move on start for these animations!
 		Vector2 atPos = DriftGame.Instance.Player.Position;
 		Vector2 offsetFromPlayer = pos - atPos;
-		float radius = m_playerClearRadius * m_playerClearRadius;
-		if (offsetFromPlayer.sqrMagnitude < radius) {
+		float radiusSq = m_playerClearRadius * m_playerClearRadius;
+		if (offsetFromPlayer.sqrMagnitude < radiusSq) {
 			// Pushes the point out to exactly m_playerClearRadius along the same direction from
 			// the player. A point sitting exactly on the player has zero magnitude, and the
 			// division yields NaN.

@@ -12,28 +12,28 @@ public static class ExtensionsContainers
 {
     public static void Reverse_NoHeapAlloc<T>(this List<T> list)
     {
-        int length_1 = list.Count;
+        int count = list.Count;
 
         // Swaps pairs from both ends in place; with an odd count the middle element stays, so 5
         // elements take 2 swaps. Empty or single-element lists are unchanged.
-        for (int i = 0; i < length_1 / 2; i++)
+        for (int i = 0; i < count / 2; i++)
         {
             T temp = list[i];
-            list[i] = list[length_1 - i - 1];
-            list[length_1 - i - 1] = temp;
+            list[i] = list[count - i - 1];
+            list[count - i - 1] = temp;
         }
     }
 
     public static void Reverse_NoHeapAlloc<T>(this T[] list)
     {
-        int length_1 = list.Length;
+        int length = list.Length;
 
         // Same as the list version: length/2 in-place swaps, middle element untouched.
-        for (int i = 0; i < length_1 / 2; i++)
+        for (int i = 0; i < length / 2; i++)
         {
             T temp = list[i];
-            list[i] = list[length_1 - i - 1];
-            list[length_1 - i - 1] = temp;
+            list[i] = list[length - i - 1];
+            list[length - i - 1] = temp;
         }
     }
 }

@@ -32,10 +32,10 @@ public static class ExtensionsStringBuilder
         if (num == 0)
             return;
 
-        int digit = (int)(num / 10);
+        int leadingDigits = num / 10;
         // Recursing before appending writes the most significant digit first; 48 is the code of
         // '0'. Example: 305 appends '3', '0', '5'.
-        AppendIntRecursive(str, digit);
-        str.Append((char)(48 + num - (digit * 10)));
+        AppendIntRecursive(str, leadingDigits);
+        str.Append((char)(48 + num - (leadingDigits * 10)));
     }
 }

@@ -151,18 +151,18 @@ public class GameServicesGPGS : GameServices
 		if(TestFailures(leaderboard as GameServicesLeaderboardInternal))
 		{
 			GameServicesGPGSLeaderboard lead = (leaderboard as GameServicesGPGSLeaderboard);
-			GPLeaderBoard gCLeaderBoard = GooglePlayManager.instance.GetLeaderBoard(leaderboard.LeaderboardId);
+			GPLeaderBoard gpLeaderBoard = GooglePlayManager.instance.GetLeaderBoard(leaderboard.LeaderboardId);
 			// Resets the state first, so a cache hit below goes straight to loaded through
 			// SetData.
 			lead.SetLoadState(GameServicesLeaderboard.LoadState.NONE, false);
 
 			// Inside the request interval, scores the plugin already holds are reused. An empty
 			// cache still goes to the network.
-			if(!HasRequestIntervalPassed(leaderboard) && gCLeaderBoard != null) {
-				int numScores = gCLeaderBoard.GetNumScores(TranslateTimeSpan(leaderboard.TimeSpan), TranslateCollectionType(leaderboard.CollectionType));
+			if(!HasRequestIntervalPassed(leaderboard) && gpLeaderBoard != null) {
+				int numScores = gpLeaderBoard.GetNumScores(TranslateTimeSpan(leaderboard.TimeSpan), TranslateCollectionType(leaderboard.CollectionType));
 				if(numScores > 0)
 				{
-					lead.SetData(gCLeaderBoard);
+					lead.SetData(gpLeaderBoard);
 					return true;
 				}
 			}

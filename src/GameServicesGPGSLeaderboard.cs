@@ -27,9 +27,9 @@ public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
 			// Score list keys are ranks, so row 0 is looked up as the first loaded rank.
 			int humanIndex = index+m_firstRank;
 			if( m_scores.TryGetValue(humanIndex, out gps) && gps != null) { 
-				GooglePlayerTemplate templa = GooglePlayManager.instance.GetPlayerById(gps.playerId);
-				if(templa != null) {
-					return new GameServicesLeaderboard.GameServicesLeaderboardRow(gps.rank, templa.name, gps.score, templa.icon);
+				GooglePlayerTemplate player = GooglePlayManager.instance.GetPlayerById(gps.playerId);
+				if(player != null) {
+					return new GameServicesLeaderboard.GameServicesLeaderboardRow(gps.rank, player.name, gps.score, player.icon);
 				}
 				else {
 					return new GameServicesLeaderboard.GameServicesLeaderboardRow(gps.rank, string.Empty, gps.score, null);
@@ -61,11 +61,11 @@ public class GameServicesGPGSLeaderboard : GameServicesLeaderboardInternal
 		return m_playerIndex;
 	}
 
-	internal  void SetData(GPLeaderBoard gCLeaderBoard) {
-		if(gCLeaderBoard != null) {
-			m_scores = gCLeaderBoard.GetScoreList(GameServicesGPGS.TranslateCollectionType(m_collectionType), GameServicesGPGS.TranslateTimeSpan(m_collectionTimeSpan));
+	internal  void SetData(GPLeaderBoard gpLeaderBoard) {
+		if(gpLeaderBoard != null) {
+			m_scores = gpLeaderBoard.GetScoreList(GameServicesGPGS.TranslateCollectionType(m_collectionType), GameServicesGPGS.TranslateTimeSpan(m_collectionTimeSpan));
 
-			m_playerIndex = gCLeaderBoard.GetCurrentPlayerRank(GameServicesGPGS.TranslateTimeSpan(m_collectionTimeSpan), GameServicesGPGS.TranslateCollectionType(m_collectionType));
+			m_playerIndex = gpLeaderBoard.GetCurrentPlayerRank(GameServicesGPGS.TranslateTimeSpan(m_collectionTimeSpan), GameServicesGPGS.TranslateCollectionType(m_collectionType));
 
 			// The list is centred on the player, so its lowest rank is row 0: with ranks 30 to 54,
 			// rank 42 becomes index 12.

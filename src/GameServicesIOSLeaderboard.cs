@@ -24,11 +24,11 @@ public class GameServicesIOSLeaderboard : GameServicesLeaderboardInternal
 			// Key 1 is the first row.
 			int humanIndex = index+1; //START AT 1
 			if( m_scores.TryGetValue(humanIndex, out gcs) && gcs != null) { 
-				GameCenterPlayerTemplate templa = GameCenterManager.GetPlayerById(gcs.playerId);
+				GameCenterPlayerTemplate player = GameCenterManager.GetPlayerById(gcs.playerId);
 				// Name and avatar come from the cached player. Without a cached player the row
 				// keeps rank and score with an empty name.
-				if(templa != null) {
-					return new GameServicesLeaderboard.GameServicesLeaderboardRow(gcs.rank, templa.displayName, gcs.GetLongScore(), templa.avatar);
+				if(player != null) {
+					return new GameServicesLeaderboard.GameServicesLeaderboardRow(gcs.rank, player.displayName, gcs.GetLongScore(), player.avatar);
 				}
 				else {
 					return new GameServicesLeaderboard.GameServicesLeaderboardRow(gcs.rank, string.Empty, gcs.GetLongScore(), null);

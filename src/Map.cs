@@ -98,14 +98,14 @@ public class Map : MonoBehaviour {
 	}
 
 	private void InitSkidTex(MapAreaInfo info) {
-		bool hq = DriftGame.Instance.IsNotHQMode();
+		bool notHq = DriftGame.Instance.IsNotHQMode();
 		
 		// Only the material is chosen here, and the skid texture is left null.
 		m_manualSkidTex = null;
 		
 		if((UnityEngine.Object) m_bgRenderer != null) {
 			Material mat = m_mapMaterial;
-			if(hq) {
+			if(notHq) {
 				mat = m_mapMaterialNoSkids;
 			}
 			m_bgRenderer.material = mat;

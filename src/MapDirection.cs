@@ -39,9 +39,9 @@ public static class MapDirection
         return Vectors[(int)dir];
     }
 
-    public static Bits ToBits(Id ii)
+    public static Bits ToBits(Id dir)
     {
-        return (Bits)(1 << (int)ii);
+        return (Bits)(1 << (int)dir);
     }
 
     public static bool IsHorizontal(this Id dir)

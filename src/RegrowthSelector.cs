@@ -76,7 +76,7 @@ public class RegrowthSelector
 	private Selection[] m_selections;
 	
 	private float m_totalChance;
-	private float m_lastSelectionTime;
+	private float m_lastUpdateTime;
 	
 	
 	public RegrowthSelector()
@@ -96,8 +96,8 @@ public class RegrowthSelector
 	
 	public void Update()
 	{
-		float dt = Time.time - m_lastSelectionTime;
-		m_lastSelectionTime = Time.time;
+		float dt = Time.time - m_lastUpdateTime;
+		m_lastUpdateTime = Time.time;
 		
 		m_totalChance = 0.0f;
 		for(int i = 0; i < m_selections.Length; i++)

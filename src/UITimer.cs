@@ -25,12 +25,12 @@ public class UITimer : MonoBehaviour
         {
             m_timeBuilder.Clear();
 
-            int roundedSeconds = (int)seconds;
+            int wholeSeconds = (int)seconds;
             // Decimals are truncated, not rounded, and padded to two digits. Example: 9.0625 shows
             // "9.06".
-            int centiSeconds = (int)((seconds - roundedSeconds)*100);
+            int centiSeconds = (int)((seconds - wholeSeconds)*100);
 
-            m_timeBuilder.AppendPositiveInt(roundedSeconds);
+            m_timeBuilder.AppendPositiveInt(wholeSeconds);
             m_timeBuilder.Append('.');
 
             if(centiSeconds < 10)

@@ -26,10 +26,10 @@ public class UnlockConditionAllStarsMin : UnlockConditionBase
 
 	protected override bool EvaluateInitialIsUnlocked()
 	{
-		StarRating lowestStartRating = DriftGame.Instance.GetChallengeControlData().GetLowestStarRating();
+		StarRating lowestStarRating = DriftGame.Instance.GetChallengeControlData().GetLowestStarRating();
 
 		// Relies on StarRating ordering, so every challenge must have at least m_starsMin,
 		// including the lowest one.
-		return lowestStartRating >= m_starsMin;
+		return lowestStarRating >= m_starsMin;
 	}
 }

@@ -90,10 +90,10 @@ public class UnlockManager : MonoBehaviour
 		}
 
 		// Init must run before PostInit, because PostInit only walks the map filled here.
-		DriftGame.Instance.GameServices.OnReconcileAchievements += StoreManager_OnReconcileAchievements;
+		DriftGame.Instance.GameServices.OnReconcileAchievements += GameServices_OnReconcileAchievements;
 	}
 
-	void StoreManager_OnReconcileAchievements ()
+	void GameServices_OnReconcileAchievements ()
 	{
 		foreach (var entry in m_unlockMap.Values)
 		{
@@ -106,14 +106,14 @@ public class UnlockManager : MonoBehaviour
 	
 	public void PostInit()
 	{
-		foreach (var pair in m_unlockMap.Values)
+		foreach (var entry in m_unlockMap.Values)
 		{
 			// A condition that is already met on load goes through Unlock. Unlock ignores entries
 			// already marked unlocked, so those are never toasted or acknowledged again.
-			bool unlocked = pair.Init();
+			bool unlocked = entry.Init();
 			if (unlocked)
 			{
-				Unlock( pair, true );
+				Unlock( entry, true );
 			}
 		}
 	}
