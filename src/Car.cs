@@ -68,7 +68,7 @@ public class Car : MonoBehaviour
             foreach(var cond in condition.m_conditions)
             {
                 // Every condition must hold, and an empty condition list counts as true.
-                if(!((int)m_presses[(int)cond.m_inputType]).Comparison(cond.m_count, cond.m_comparison))
+                if(!m_presses[(int)cond.m_inputType].Comparison(cond.m_count, cond.m_comparison))
                     return false;
             }
             return true;

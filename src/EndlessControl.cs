@@ -654,7 +654,7 @@ public class EndlessControl : ControlBase
 							bool isExtensionNow = m_stagedCheckpointsHit == m_mixedModeStageCheckpoints - 1;
 							m_currentTarget = checkpoint.NextTarget;
 							m_currentTarget.SetTargetted();
-							IncrementCurrentCheckpoint(isExtensionNow, checkpoint.NextTarget.Template.m_timeExtension > 0.0f ? true : false);
+							IncrementCurrentCheckpoint(isExtensionNow, checkpoint.NextTarget.Template.m_timeExtension > 0.0f);
 						}
 					}
 				}
@@ -700,7 +700,6 @@ public class EndlessControl : ControlBase
 		MasterAudio.PlaySound(m_soundSuccess);
 
 		// Report Completion stats
-		MapAreaInfo currentArea = DriftGame.Instance.MapControl.CurrentArea;
 		SubmitScore( m_endlessDef, metaValue, true );
 
 		m_numRetries = 0;
@@ -832,11 +831,11 @@ public class EndlessControl : ControlBase
 			// Base angles step by 270 degrees, so quadrants 0..3 give 45, 315, 585 and 855, which
 			// fall at 45, 315, 225 and 135 degrees, one per diagonal. Each is then jittered by up
 			// to 30 degrees either side.
-			float baseAngle = (float)quadrant * 270.0f + 45.0f;
+			float baseAngle = quadrant * 270.0f + 45.0f;
 			Vector2 spawnAt = ExtensionsFloat.DegreesToVector(UnityEngine.Random.Range(baseAngle - 30.0f, baseAngle + 30.0f));
 			// Radius is 40% to 90% of half the grid width, measured from the grid centre. With a
 			// width of 6 that is 1.2 to 2.7 cells.
-			spawnAt *= UnityEngine.Random.Range(0.4f, 0.9f) * (float)gridWidth * 0.5f;
+			spawnAt *= UnityEngine.Random.Range(0.4f, 0.9f) * gridWidth * 0.5f;
 			spawnAt.x += 0.5f * gridWidth;
 			spawnAt.y += 0.5f * gridWidth;
 

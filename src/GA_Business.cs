@@ -13,8 +13,6 @@ public class GA_Business {
     /// Queues a purchase event. The amount is sent as a string.
     /// </summary>
     private void CreateNewEvent(string eventName, string currency, int amount) {
-		System.Collections.Hashtable parameters;
-		
 		System.Collections.Hashtable hashtable = new System.Collections.Hashtable();
 		hashtable.Add(GA_ServerFieldTypes.Fields[GA_ServerFieldTypes.FieldType.EventID], eventName);
 		hashtable.Add(GA_ServerFieldTypes.Fields[GA_ServerFieldTypes.FieldType.Currency], currency);
@@ -24,9 +22,7 @@ public class GA_Business {
         hashtable.Add(GA_ServerFieldTypes.Fields[GA_ServerFieldTypes.FieldType.Level], GA.SettingsGA.CustomArea.Equals(string.Empty) ? Application.loadedLevelName : GA.SettingsGA.CustomArea);
 
 
-        parameters = hashtable;
-		
-		GA_Queue.AddItem(parameters, GA_Submit.CategoryType.GA_Purchase, false);
+		GA_Queue.AddItem(hashtable, GA_Submit.CategoryType.GA_Purchase, false);
 		
 		GA_AdSupport.ShowAdStatic(GA_AdSupport.GAEventType.Custom, GA_AdSupport.GAEventCat.Business, eventName);
     }	

@@ -91,7 +91,7 @@ public class GameServicesIOS : GameServices
 		if(!IsLoggedIn()) {
 			// No in-app sign-in is started. The player is sent to the Game Center account page by
 			// URL.
-			NativeUtils.OpenUrl(string.Format("gamecenter://me/account", new object[0]), null);
+			NativeUtils.OpenUrl("gamecenter://me/account", null);
 		}
 	}
 	

@@ -34,8 +34,7 @@ public class ItemManager : MonoBehaviour
 			m_unlocks = gameObject.GetComponentSafe<UnlockManager>();
 			m_unlocks.Init();
 			for(int i = 0; i < m_mapDefinitions.Count; ++i) {
-				MapAreaInfo mai = m_mapDefinitions[i];
-				mai.Init(i);
+				m_mapDefinitions[i].Init(i);
 			}
 
 			for(int i = 0; i < m_carDefinitions.Count; ++i) {

@@ -83,7 +83,7 @@ public static class LineDrawing
             /* Y-major line; calculate 16-bit fixed-point fractional part of a
 	           pixel that X advances each time Y advances 1 pixel, truncating the
 	           result so that we won't overrun the endpoint along the X axis */
-            ErrorAdj = (ushort)(((ulong)DeltaX << 16) / (ulong)(long)DeltaY);
+            ErrorAdj = (ushort)(((ulong)DeltaX << 16) / (ulong)DeltaY);
      
             /* Draw all pixels other than the first and last */
             while (--DeltaY != 0)
@@ -115,7 +115,7 @@ public static class LineDrawing
         /* It's an X-major line; calculate 16-bit fixed-point fractional part of a
            pixel that Y advances each time X advances 1 pixel, truncating the
            result to avoid overrunning the endpoint along the X axis */
-        ErrorAdj = (ushort)(((ulong)DeltaY << 16) / (ulong)(long)DeltaX);
+        ErrorAdj = (ushort)(((ulong)DeltaY << 16) / (ulong)DeltaX);
         /* Draw all pixels other than the first and last */
         while (--DeltaX != 0)
         {

@@ -85,7 +85,6 @@ public class Map : MonoBehaviour {
 		size2dTmp.z = 1000;
 		m_bounds.size = size2dTmp;
 
-		string resourceName;
 		Transform exitPoints = ExtensionsTransform.FindChildRecursive(transform, "exitPoints");
 		if(exitPoints != null) {
 			m_mudExitPoints = new Vector2[exitPoints.childCount];
@@ -103,7 +102,7 @@ public class Map : MonoBehaviour {
 		// Only the material is chosen here, and the skid texture is left null.
 		m_manualSkidTex = null;
 		
-		if((UnityEngine.Object) m_bgRenderer != null) {
+		if(m_bgRenderer != null) {
 			Material mat = m_mapMaterial;
 			if(notHq) {
 				mat = m_mapMaterialNoSkids;

@@ -28,9 +28,9 @@ namespace SimpleSpritePacker
 				if(source != null)
 				{
 					if(source is Texture2D)
-						return new Vector2(((Texture2D)source as Texture2D).width, ((Texture2D)source as Texture2D).height);
+						return new Vector2(((Texture2D)source).width, ((Texture2D)source).height);
 					else if(source is Sprite)
-						return ((Sprite)source as Sprite).rect.size;
+						return ((Sprite)source).rect.size;
 				} 
 				else if(targetSprite != null)	
 				{
