@@ -42,7 +42,7 @@ public class Analytics
     public static void RegisterEventChallenge( string id, StarRating stars, int attempts )
     {
         // Only a non-zero rating sends a success event, such as "session:<id>:star2" with value 1.
-        if( stars > 0 )
+        if( stars > StarRating.NO_STARS )
         {
             m_string.Clear();
             m_string.Append( SESSION );

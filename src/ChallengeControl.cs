@@ -790,7 +790,7 @@ public class ChallengeControl : ControlBase
 		StarRating lowest = StarRating.THREE_STAR;
 		
 		// Stops scanning once the rating reaches 0.
-		for (int i = 0; i < m_challengeMapAreas.Count && (int)lowest > 0 ; ++i)
+		for (int i = 0; i < m_challengeMapAreas.Count && lowest > StarRating.NO_STARS ; ++i)
 		{
 			m_challengeMapAreas[i].GetLowestStarRating(ref lowest);
 		}

@@ -301,7 +301,7 @@ public class ChallengeGroup : ItemBase
 	/// </summary>
 	internal int GetStarsTotal()
 	{
-		return NumChallengesTotal * 3;
+		return NumChallengesTotal * (int)StarRating.THREE_STAR;
 	}
 
 	/// <summary>

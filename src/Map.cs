@@ -126,7 +126,7 @@ public class Map : MonoBehaviour {
 	public void ApplySkids (bool fade) {
 		if(m_manualSkidTex) {
 			// FADE
-			if(fade && s_fadeCounter > 0) {
+			if(fade && s_fadeCounter > FADE_INTERVAL) {
 				FadeSkids(m_manualSkidTex);
 				s_fadeCounter = 0;
 			}else {

@@ -61,7 +61,7 @@ public class TimerString
 		m_timeBuilder.Append(min);
 				
 		// Relies on enum order: above 0 means SECONDS or HUNDREDTHS.
-		if(m_acc > 0)
+		if(m_acc > Accuracy.MINUTES)
 		{
 			m_timeBuilder.Append(':');
 			if(sec < 10) m_timeBuilder.Append('0');

@@ -51,7 +51,7 @@ public class UnlockConditionGrindey : UnlockConditionBase
 	protected override bool EvaluateInitialIsUnlocked()
 	{
 		// An amount of -1 is the saved marker that this was already unlocked.
-		return (m_amount == -1 || m_amount >= m_amountRequired);
+		return (m_amount == UNLOCKED_INDICATOR || m_amount >= m_amountRequired);
 	}
 
 	public override bool Init()
@@ -73,7 +73,7 @@ public class UnlockConditionGrindey : UnlockConditionBase
 	{
 		m_locked = false;
 		// Setting -1 makes the next Save store the unlocked marker read back by Init.
-		m_amount = -1;
+		m_amount = UNLOCKED_INDICATOR;
 	}
 
 	public override string Instructions
